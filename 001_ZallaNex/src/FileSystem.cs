@@ -45,7 +45,7 @@ namespace ZallaNex
         try
         {
             // get the current path this assembly is located at
-            app_path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            app_path = Path.GetDirectoryName(new System.Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             // construct application EXE file
             app_exe_file = string.Format("{0}\\{1}.exe", app_path, Assembly.GetExecutingAssembly().GetName().Name);
             // calculate dependant paths
