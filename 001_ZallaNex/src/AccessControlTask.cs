@@ -1094,7 +1094,7 @@ namespace ZallaNex
             UInt32 pin_nr = 0;
 
             // This module uses only the Access Control LON Device
-            if (nv.LonMarkObj != LON.ACCESS_CONTROL_OBJ)
+            if (nv.LonMarkObj != (int)LON.LonMarkObj.GATE_OBJ)
             {
                 return;
             }
@@ -1272,7 +1272,7 @@ namespace ZallaNex
                             OEConsole.DebugLine(String.Format("{0} -> Gate[{1}], Reader[{2}] - Facility Code not valid!", MODULE_NAME, gate, reader));
                             if (gate_cnf.EventEnabled(GateConfig.EvtMask.WrongFacilityCode))
                             {
-                                FilesSQL.EventsSQL.Add(new Event(Event.MakeSender(gate, reader), Event.EvtCode.WrongFacilityCode));
+                                FilesSQL.EventsSQL.Add(new Event(Event.MakeSender(gate, reader), Event.EvtCode.WrongFacilityCode, null));
                             }
                             LON.nvoDiagnostic[gate].Value = DIAG_WRONG_FACILITY_CODE;
                             LON.nvoDiagnostic[gate].Send();
@@ -1323,7 +1323,7 @@ namespace ZallaNex
                         // The custom message may name the other reader. From here on, reader can
                         // differ from the keyboard variable that carried the message.
                         int val = DecodeCustomFormat(gate, ref reader, ref badge_nr, ref pin_nr, ref just, ref local_pin);
-                        if (IDMode[gate, reader] != GateConfig.IDMode.NotUsed)
+                        if (IDMode[gate, reader] != GateConfig.IDMode.Disabled)
                         {
                             if (val == 0) // Code OK
                             {
@@ -1406,7 +1406,7 @@ namespace ZallaNex
                                 LON.nvoDiagnostic[gate].Send();
                                 if (gate_cnf.EventEnabled(GateConfig.EvtMask.WrongFacilityCode))
                                 {
-                                    FilesSQL.EventsSQL.Add(new Event(Event.MakeSender(gate, reader), Event.EvtCode.WrongFacilityCode));
+                                    FilesSQL.EventsSQL.Add(new Event(Event.MakeSender(gate, reader), Event.EvtCode.WrongFacilityCode, null));
                                 }
                             }
                             else // Wrong Format
@@ -1501,7 +1501,7 @@ namespace ZallaNex
 
                         if (gate_cnf.EventEnabled(GateConfig.EvtMask.ExitButtonCmd))
                         {
-                            FilesSQL.EventsSQL.Add(new Event(Event.MakeSender(gate, reader), Event.EvtCode.ExitButtonCmd));
+                            FilesSQL.EventsSQL.Add(new Event(Event.MakeSender(gate, reader), Event.EvtCode.ExitButtonCmd, null));
                         }
                     }
                 }
@@ -1567,7 +1567,7 @@ namespace ZallaNex
                             // Door is really open
                             if (gate_cnf.EventEnabled(GateConfig.EvtMask.DoorOpen))
                             {
-                                FilesSQL.EventsSQL.Add(new Event((byte)(gate + 1), Event.EvtCode.DoorOpen));
+                                FilesSQL.EventsSQL.Add(new Event((byte)(gate + 1), Event.EvtCode.DoorOpen, null));
                             }
 
                             if (GateFunction[gate] != GateConfig.GateFuntion.FreeAccees)
@@ -1613,7 +1613,7 @@ namespace ZallaNex
                             // Door is Closed
                             if (gate_cnf.EventEnabled(GateConfig.EvtMask.DoorClose))
                             {
-                                FilesSQL.EventsSQL.Add(new Event((byte)(gate + 1), Event.EvtCode.DoorClose));
+                                FilesSQL.EventsSQL.Add(new Event((byte)(gate + 1), Event.EvtCode.DoorClose, null));
                             }
                             tmUnlockGate[gate] = 0;
                             if (GateFunction[gate] != GateConfig.GateFuntion.FreeAccees)
@@ -2216,7 +2216,7 @@ namespace ZallaNex
                 }
                 else
                 {
-                    for (int x = 0; x < GateConfig.MAX_FACILITY; x++)
+                    for (int x = 0; x < LON.NUM_FC; x++)
                     {
                         if (buffer[4].CompareTo(LON.cpFacilityCode[gate, x].Value) == 0)
                         {
@@ -2289,7 +2289,7 @@ namespace ZallaNex
                         // Compare facility code
                         s = facility.Substring(start_pos, count);
                         Boolean match = false;
-                        for (int x = 0; x < GateConfig.MAX_FACILITY; x++)
+                        for (int x = 0; x < LON.NUM_FC; x++)
                         {
                             if (s.CompareTo(LON.cpFacilityCode[gate, x].Value) == 0)
                             {
@@ -2824,7 +2824,7 @@ namespace ZallaNex
                             Boolean master_comm_alm = false;
                             // The master alarm is the OR of the communication alarm outputs of all
                             // gates.
-                            for (int x = 0; x < XmlCP_GateConfig.MAX_GATES; x++)
+                            for (int x = 0; x < GateConfig.MAX_GATES; x++)
                             {
                                 if (LON.nvoCommAlm[x].State == SNVT_switch.SwState.SW_ON)
                                 {
@@ -3112,7 +3112,7 @@ namespace ZallaNex
 
                 if (gate_cnf.EventEnabled(GateConfig.EvtMask.RemoteOpenCmd))
                 {
-                    FilesSQL.EventsSQL.Add(new Event((byte)(gate + 1), Event.EvtCode.RemoteOpenCmd));
+                    FilesSQL.EventsSQL.Add(new Event((byte)(gate + 1), Event.EvtCode.RemoteOpenCmd, null));
                 }
 
                 return true;
@@ -3190,7 +3190,7 @@ namespace ZallaNex
 
                 // With local anti-passback off, the stored passages are dropped, so the list
                 // restarts empty if anti-passback is enabled again.
-                if (gate_cnf.LocalAPB == GateConfig.LocalApb.Off)
+                if (gate_cnf.LocalAPB == GateConfig.LocalApb.Disabled)
                 {
                     ResetAPBList(gate);
                 }

@@ -558,7 +558,7 @@ namespace ZallaNex
                 {
                     mConfig.Devices[i].sabotage_alm = true;
                     if (gate != null && gate.AlarmEnabled(GateConfig.AlmMask.SabotageAlm))
-                        FilesSQL.EventsSQL.Add(new Event((byte)(mConfig.Devices[i].Gate + 1), Event.EvtCode.SabotageAlarm));
+                        FilesSQL.EventsSQL.Add(new Event((byte)(mConfig.Devices[i].Gate + 1), Event.EvtCode.SabotageAlarm, null));
                 }
 
                 //  Communication alarm reaches 30 seconds

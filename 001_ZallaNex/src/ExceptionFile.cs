@@ -203,7 +203,7 @@ namespace ZallaNex
             if (record == null)
                 return;
             OEConsole.WriteLine(String.Format("Exception ID : {0}", record.ID));
-            for (int cnt = 0; cnt < ACException.INTERVAL_COUNT; cnt++)
+            for (int cnt = 0; cnt < ACException.NUM_EX_INTERVAL; cnt++)
                 OEConsole.WriteLine(String.Format("From : {0}, To : {1}, Enabled = {2}", record.From[cnt].ToString(), record.To[cnt].ToString(), record.Enabled[cnt]));
             OEConsole.NewLine();
         }

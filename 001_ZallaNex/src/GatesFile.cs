@@ -5,6 +5,7 @@ namespace ZallaNex
 {
     public class GateConfig
     {
+        public const int MAX_GATES = GateConfigFile.NUM_GATE;
 
         public enum IDMode
         {

@@ -675,7 +675,7 @@ namespace ZallaNex
             {
                 // Normally-open reads active when the contact is closed, normally-closed reads
                 // active when it is open. Either way "active" maps to SW_ON.
-                if (((di_physical_state == true) && (LON.cpDIConfig[id].Value.Type == Lonworks.XmlCP_DIConfig.DIType.DI_NORMALLY_OPENED)) ||
+                if (((di_physical_state == true) && (LON.cpDIConfig[id].Value.Type == Lonworks.XmlCP_DIConfig.DIType.DI_NORMALLY_OPEN)) ||
                     ((di_physical_state == false) && (LON.cpDIConfig[id].Value.Type == Lonworks.XmlCP_DIConfig.DIType.DI_NORMALLY_CLOSED)))
                 {
                     tmDISwitchOff[id] = 0;

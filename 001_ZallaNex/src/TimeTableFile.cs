@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
-using ZallaNex.FilesSQL;
+using static ZallaNex.FilesSQL;
 
 namespace ZallaNex
 {
@@ -142,7 +142,7 @@ namespace ZallaNex
                 using (SQLiteCommand cmd = new SQLiteCommand(dbConn))
                 {
                     // Check if table exists    
-                    if (!FilesSQL.FilesSQL.TableExists(dbConn, TableName) || !FilesSQL.FilesSQL.TableExists(dbConn, Table2Name) || init)
+                    if (!FilesSQL.TableExists(dbConn, TableName) || !FilesSQL.TableExists(dbConn, Table2Name) || init)
                     {
                         CreateTable(dbConn);
                         initialized = true;
@@ -197,7 +197,7 @@ namespace ZallaNex
 
             OEConsole.WriteLine(String.Format("TimeTabe ID : {0}", record.ID));
 
-            for (int ii = 0; ii < TimeTable.DB_NUM_INTERVALS; ii++)
+            for (int ii = 0; ii < TimeTable.NUM_TT_INTERVAL; ii++)
             {
                 OEConsole.WriteLine(String.Format("From : {0:d2}:{1:d2}:{2:d2}, To : {3:d2}:{4:d2}:{5:d2}, Day Mask = {6:X2}",
                     record.From[ii].Hours, record.From[ii].Minutes, record.From[ii].Seconds,
@@ -292,7 +292,7 @@ namespace ZallaNex
 
                 int index = Convert.ToUInt16(reader["IntervalID"]);
 
-                if (index < TimeTable.DB_NUM_INTERVALS)
+                if (index < TimeTable.NUM_TT_INTERVAL)
                 {
                     tt.From[index] = new TimeSpan(Convert.ToInt64(reader["ValidFrom"]));
                     tt.To[index] = new TimeSpan(Convert.ToInt64(reader["ValidTo"]));
@@ -318,7 +318,7 @@ namespace ZallaNex
                                         TableName, tt.ID);
             cmd.ExecuteNonQuery();
 
-            for (int ii = 0; ii < TimeTable.DB_NUM_INTERVALS; ii++)
+            for (int ii = 0; ii < TimeTable.NUM_TT_INTERVAL; ii++)
             {
                 cmd.CommandText = String.Format("INSERT INTO {0} (ID, IntervalID, ValidFrom, ValidTo, DayMask) VALUES ({1}, {2}, {3}, {4}, {5})",
                                                 Table2Name, tt.ID, ii, tt.From[ii].Ticks, tt.To[ii].Ticks, tt.DayMask[ii]);

@@ -13,7 +13,7 @@ namespace ZallaNex
         {
 
         }
-        public bool CheckValidationResult(ServicePoint sp, X509Certificate cert, WebRequest req, int problem)
+        public bool CheckValidationResult(ServicePoint sp, X509Certificate cert, System.Net.WebRequest req, int problem)
         {
             // A certificate is accepted only when the reported problem code is 0.
             return problem == 0;

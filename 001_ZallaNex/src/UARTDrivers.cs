@@ -3,7 +3,7 @@ using System.IO.Ports;
 using System.Threading;
 using System.Xml;
 using ZallaNex.Lonworks;
-using ZallaNex.HW;
+using static ZallaNex.HW;
 
 namespace ZallaNex
 {

@@ -692,7 +692,7 @@ namespace ZallaNex
                     GateConfig c = FilesSQL.GateConfigSQL.Get(i);
                     if (c != null)
                     {
-                        if (c.Function == GateConfig.Functions.NONE)
+                        if (c.Function == GateConfig.GateFuntion.NotUsed)
                         {
                             outStr.Append(string.Format("<tr class=\"w3-pale-red\"><td><b>Gate [{0}]</b></td><td>Gate not configured</td></tr>", i));
                         }
@@ -886,7 +886,7 @@ namespace ZallaNex
 
             if (webRequest.Uri == "/security/fw_update")
             {
-                if (webRequest.Method == WebRequest.HttpMethod.GET)
+                if (webRequest.Method == WebRequest.RequestMethod.Get)
                 {
                     if (webRequest.Query["cmd"] == "init_upload")
                     {

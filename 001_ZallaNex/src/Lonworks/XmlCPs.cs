@@ -124,6 +124,7 @@ namespace ZallaNex.Lonworks
 	/// </summary>
 	public class XmlCP_GateConfig : XmlCP
 	{
+		public const uint TICK_100mS = 10;   // 100 ms ticks per second
 		ConfigStruct m_value;
 		public ConfigStruct Value { get { return m_value; } }
 
