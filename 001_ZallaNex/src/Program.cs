@@ -345,7 +345,7 @@ namespace ZallaNex
 
             OEConsole.Write(String.Format("{0,-45}", "Shutdown Periodic Task ..."), true);
             PeriodicTask.Shutdown();
-            OEConsole.WriteLine(Watchdog.IsRunning ? "TIMEOUT" : "OK");
+            OEConsole.WriteLine(PeriodicTask.IsRunning ? "TIMEOUT" : "OK");
 
             OEConsole.Write(String.Format("{0,-45}", "Shutdown HTTP Server ..."),true);
             WebServer.Shutdown();
@@ -463,7 +463,7 @@ namespace ZallaNex
                         OEConsole.WriteLine(String.Format("Access Control - TBS driver   : {0}   {1}", TBSDriver.IsRunning ? "RUNNING" : "STOPPED", TBSDriver.GetDriverInfo()));
                         // The periodic task line shows the count of scheduled tasks, which
                         // includes both the timed tasks and the watched files.
-                        OEConsole.WriteLine(String.Format("Periodic Task                 : {0}   {1} Task(s) scheduled", Watchdog.IsRunning ? "RUNNING" : "STOPPED", PeriodicTask.Count));
+                        OEConsole.WriteLine(String.Format("Periodic Task                 : {0}   {1} Task(s) scheduled", PeriodicTask.IsRunning ? "RUNNING" : "STOPPED", PeriodicTask.Count));
 
                         OEConsole.NewLine();
                         OEConsole.WriteLine(String.Format("Application is running since  : {0:dd.MM.yyyy  HH:mm:ss}", AppStatus.BootTime));
@@ -961,11 +961,6 @@ namespace ZallaNex
                             else if (cmdRes == 3)
                             {
                                 OEConsole.Write("DI index (0..1) : ");
-                                OEConsole.GetInteger(out index);
-                            }
-                            else if (cmdRes == 3)
-                            {
-                                OEConsole.Write("COM Driver index (0..1) : ");
                                 OEConsole.GetInteger(out index);
                             }
                             OEConsole.NewLine();
