@@ -46,7 +46,7 @@ namespace ZallaNex
                 taskList = new List<Task>();
                 fileList = new List<FileUpdateInfo>();
 
-                periodicTimer = new Timer(new TimerCallback(PeriodicTimeout), null, 0, TIMER_TICK);
+                periodicTimer = new Timer(new TimerCallback(PeriodicTimeout), null, TIMER_TICK, TIMER_TICK);
 
                 Watchdog.Create(WD_NAME, 10 * TIMER_TICK , true);
                  Watchdog.Start(WD_NAME);

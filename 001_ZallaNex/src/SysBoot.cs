@@ -1,15 +1,19 @@
 using System;
+using System.Runtime.InteropServices;
+using System.Threading;
 using Microsoft.Win32;
 
 namespace ZallaNex
 {
     /// <summary>
     /// Boot retry counter and reboot requests. The counter is kept in the registry, so it survives
-    /// a reboot. A reboot ends the process with REBOOT_EXIT_CODE; the board's start command then
-    /// starts the application again.
+    /// a reboot.
     /// </summary>
     public static class SysBoot
     {
+        [DllImport("coredll.dll", SetLastError = true)]
+        private static extern bool KernelIoControl(uint code, IntPtr inBuf, int inSize, IntPtr outBuf, int outSize, IntPtr returned);
+
         public enum RebootRequest
         {
             System,
@@ -20,8 +24,9 @@ namespace ZallaNex
             Web
         }
 
-        public const int REBOOT_EXIT_CODE = 3;
+        private const uint IOCTL_HAL_REBOOT = 0x0101003C;
         private const string REG_KEY = "HKEY_LOCAL_MACHINE\\Software\\Omnibus";
+        private const string REG_SUBKEY = "Software\\Omnibus";
 
         public static byte BootCount
         {
@@ -38,7 +43,11 @@ namespace ZallaNex
             }
             set
             {
-                Registry.SetValue(REG_KEY, "BootCount", (int)value);
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(REG_SUBKEY))
+                {
+                    key.SetValue("BootCount", (int)value);
+                    key.Flush();
+                }
             }
         }
 
@@ -46,7 +55,9 @@ namespace ZallaNex
         {
             SysLog.Write(SysLog.LogType.Warning, "System", string.Format("Reboot requested ({0}).", why));
             OEConsole.WriteLine(string.Format("Rebooting ({0}) ...", why));
-            Environment.Exit(REBOOT_EXIT_CODE);
+            // Lets the console and the log take the last lines before the reset.
+            Thread.Sleep(500);
+            KernelIoControl(IOCTL_HAL_REBOOT, IntPtr.Zero, 0, IntPtr.Zero, 0, IntPtr.Zero);
         }
     }
 }

@@ -4,9 +4,12 @@
 // the file and reads an output (relay = pin 73, LEDs) from it. Each ADC channel reads its value in
 // microvolts from adc/<channel> beside the program, or a nominal reading when the file is absent.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using Microsoft.Win32;
 
 public static class TdxCommon
 {
@@ -96,8 +99,27 @@ public static class update
 {
     public static IntPtr Upd_Init(string regPath) { return (IntPtr)1; }
 
-    /// <summary>Mono's registry is already kept in files, so there is nothing to save.</summary>
-    public static bool Upd_RegistrySave(IntPtr h) { return true; }
+    /// <summary>
+    /// Saves the registry now, as the board saves its hive to flash. Mono keeps the registry in
+    /// files but writes a changed key only some seconds later, so every loaded key is flushed here.
+    /// </summary>
+    public static bool Upd_RegistrySave(IntPtr h)
+    {
+        try
+        {
+            Type handler = typeof(Registry).Assembly.GetType("Microsoft.Win32.KeyHandler");
+            IDictionary keys = (IDictionary)handler.GetField("dir_to_handler", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            MethodInfo flush = handler.GetMethod("Flush");
+            lock (handler)
+                foreach (object key in new ArrayList(keys.Values))
+                    flush.Invoke(key, null);
+            return true;
+        }
+        catch
+        {
+            return false;
+        }
+    }
 }
 
 public static class sysinfo

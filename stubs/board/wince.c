@@ -3,6 +3,8 @@
  * (coredll, iphlpapi, ntlmssp, TdxAllLibrariesDll, TdxHwUtility), mapped onto this library with
  * dllmap lines in GarlaTia.exe.config.
  * - SetLocalTime / SetSystemTime accept the time but leave this machine's clock alone.
+ * - KernelIoControl(IOCTL_HAL_REBOOT) ends the process at once with exit code 3, on which the
+ *   board's start command starts the firmware again.
  * - GetAdaptersInfo reports this machine's MAC address in the 32-bit IP_ADAPTER_INFO layout
  *   (address length at offset 400, address at 404).
  * - NTLMSetUserInfo stores the OS FTP user's password in the file "ftp.user" ("user:password")
@@ -13,11 +15,22 @@
 #include <dirent.h>
 #include <stdio.h>
 #include <string.h>
+#include <unistd.h>
 
 #define ADAPTER_INFO_SIZE 640
 
 int SetLocalTime(const void *time) { return 1; }
 int SetSystemTime(const void *time) { return 1; }
+
+#define IOCTL_HAL_REBOOT 0x0101003C
+
+int KernelIoControl(unsigned int code, void *in, unsigned int in_size, void *out, unsigned int out_size, unsigned int *returned)
+{
+    if (code != IOCTL_HAL_REBOOT)
+        return 0;
+    fflush(NULL);
+    _exit(3);
+}
 
 /* The MAC address of the interface with the lowest name, so that the choice is the same at each start. */
 static int read_mac(unsigned char mac[6])
