@@ -42,14 +42,29 @@ namespace DevExpress.Utils
 
     public class ImageCollectionStreamer { }
 
-    /// <summary>Holds its images in an ImageList, which a SimpleButton takes as its own.</summary>
+    /// <summary>Naming an image that the list lacks puts a blank one in its place.</summary>
+    public class ImageCollectionImages
+    {
+        readonly ImageList list;
+        internal ImageCollectionImages(ImageList list) { this.list = list; }
+
+        public void SetKeyName(int index, string name)
+        {
+            while (list.Images.Count <= index)
+                list.Images.Add(new Bitmap(list.ImageSize.Width, list.ImageSize.Height));
+            list.Images.SetKeyName(index, name);
+        }
+    }
+
+    /// <summary>Holds its images in an ImageList, which a SimpleButton takes as its own. The
+    /// serialised ImageStream is not read.</summary>
     public class ImageCollection : Component, ISupportInitialize
     {
         internal readonly ImageList List = new ImageList();
-        public ImageCollection(IContainer container) { container.Add(this); }
+        public ImageCollection(IContainer container) { container.Add(this); Images = new ImageCollectionImages(List); }
         public Size ImageSize { get { return List.ImageSize; } set { List.ImageSize = value; } }
         public ImageCollectionStreamer ImageStream { get; set; }
-        public ImageList.ImageCollection Images { get { return List.Images; } }
+        public ImageCollectionImages Images { get; private set; }
         public void BeginInit() { }
         public void EndInit() { }
     }

@@ -145,7 +145,7 @@ namespace DevExpress.XtraBars
 
     public class BarSubItem : BarItem { }
 
-    /// <summary>An editor in a bar; a RepositoryItemProgressBar shows EditValue as progress.</summary>
+    /// <summary>An editor in a bar; the plug-in's one is a progress bar that shows EditValue.</summary>
     public class BarEditItem : BarItem
     {
         object editValue;
@@ -155,20 +155,14 @@ namespace DevExpress.XtraBars
         public BarItemLinkAlignment Alignment { get; set; }
         public object EditValue { get { return editValue; } set { editValue = value; Refresh(); } }
 
-        internal override ToolStripItem CreateToolStripItem(bool menu)
-        {
-            if (Edit is RepositoryItemProgressBar)
-                return new ToolStripProgressBar { Width = EditWidth };
-            return new ToolStripLabel();
-        }
+        internal override ToolStripItem CreateToolStripItem(bool menu) { return new ToolStripProgressBar(); }
 
         internal override void Update(BarItemLink link)
         {
             base.Update(link);
-            var bar = link.Tsi as ToolStripProgressBar;
-            if (bar == null)
-                return;
-            bar.Maximum = ((RepositoryItemProgressBar)Edit).Maximum;
+            var bar = (ToolStripProgressBar)link.Tsi;
+            bar.Width = EditWidth;
+            bar.Maximum = (Edit as RepositoryItemProgressBar)?.Maximum ?? 100;
             bar.Value = Math.Max(bar.Minimum, Math.Min(bar.Maximum, Convert.ToInt32(editValue ?? 0)));
         }
     }

@@ -177,9 +177,10 @@ namespace DevExpress.XtraEditors
 
         void Apply()
         {
+            bool hide = Properties.TextEditStyle == TextEditStyles.HideTextEditor;
             box.ReadOnly = Properties.TextEditStyle == TextEditStyles.DisableTextEditor;
-            box.Visible = Properties.TextEditStyle != TextEditStyles.HideTextEditor;
-            button.Dock = box.Visible ? DockStyle.Right : DockStyle.Fill;
+            box.Visible = !hide;
+            button.Dock = hide ? DockStyle.Fill : DockStyle.Right;
             bool right = Properties.Buttons.Count > 0 && Properties.Buttons[0].Kind == ButtonPredefines.Right;
             button.Text = right ? ">" : "...";
         }
@@ -340,6 +341,8 @@ namespace DevExpress.XtraEditors
     public class ListBoxControl : ListBox, ISupportInitialize
     {
         UnboundSource source;
+
+        public ListBoxControl() { IntegralHeight = false; }
 
         public DefaultBoolean AllowHtmlDraw { get; set; }
         public bool ShowFocusRect { get; set; }

@@ -44,7 +44,7 @@ namespace DevExpress.XtraTab
     }
 
     /// <summary>TabPages holds every page; the tab control shows those with PageVisible, in
-    /// their order. A selected page that is hidden gives way to the first one shown.</summary>
+    /// their order. A page chosen before it is shown is selected once it is.</summary>
     public class XtraTabControl : TabControl, ISupportInitialize
     {
         XtraTabPage selected;
@@ -78,18 +78,26 @@ namespace DevExpress.XtraTab
 
         internal void ShowPages()
         {
-            var keep = selected ?? SelectedTab;
-            SuspendLayout();
-            base.TabPages.Clear();
+            int index = 0;
             foreach (var page in TabPages)
-                if (page.PageVisible)
-                    base.TabPages.Add(page);
-            if (keep != null && keep.Parent == this)
             {
-                SelectedTab = keep;
+                if (!page.PageVisible)
+                {
+                    if (page.ContainsFocus)
+                        Focus();
+                    if (page.Parent == this)
+                        base.TabPages.Remove(page);
+                    continue;
+                }
+                if (page.Parent != this)
+                    base.TabPages.Insert(index, page);
+                index++;
+            }
+            if (selected != null && selected.Parent == this)
+            {
+                SelectedTab = selected;
                 selected = null;
             }
-            ResumeLayout();
         }
 
         public void BeginInit() { }

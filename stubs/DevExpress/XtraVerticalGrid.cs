@@ -38,9 +38,9 @@ namespace DevExpress.XtraVerticalGrid
 
         public VGridControl()
         {
+            Rows = new VGridRows(this);
             AutoScroll = true;
             BackColor = SystemColors.Window;
-            Rows = new VGridRows(this);
         }
 
         public VGridRows Rows { get; private set; }
@@ -114,12 +114,16 @@ namespace DevExpress.XtraVerticalGrid
         {
             base.OnLayout(levent);
             int y = AutoScrollPosition.Y;
-            Place(Rows, 0, true, ref y);
+            Place(Rows, 0, true, ClientSize.Width, ref y);
+            if (y - AutoScrollPosition.Y > ClientSize.Height && !VerticalScroll.Visible)
+            {
+                y = AutoScrollPosition.Y;
+                Place(Rows, 0, true, ClientSize.Width - SystemInformation.VerticalScrollBarWidth, ref y);
+            }
         }
 
-        void Place(VGridRows rows, int level, bool visible, ref int y)
+        void Place(VGridRows rows, int level, bool visible, int width, ref int y)
         {
-            int width = ClientSize.Width;
             int headerWidth = width * RowHeaderWidth / Math.Max(1, RowHeaderWidth + RecordWidth);
             foreach (var row in rows)
             {
@@ -140,7 +144,7 @@ namespace DevExpress.XtraVerticalGrid
                     }
                     y += height + 1;
                 }
-                Place(row.ChildRows, level + 1, shown, ref y);
+                Place(row.ChildRows, level + 1, shown, width, ref y);
             }
         }
 
