@@ -437,7 +437,7 @@ namespace GarlaTia.DevicePlugIn
 
                 if (done)
                 {
-                    if (res == LonWorksFTP.FtpResult.Success)
+                    if (res == LonWorksFTP.FtpResult.Ok)
                     {
                         // The finished file is found by its index, and its place in the list tells
                         // which file comes next.
@@ -581,7 +581,7 @@ namespace GarlaTia.DevicePlugIn
 
                 if (done)
                 {
-                    if (res == LonWorksFTP.FtpResult.Success)
+                    if (res == LonWorksFTP.FtpResult.Ok)
                     {
                         bool b;
                         for (int i=0; i<xmlConfigFiles.Count; i++)
@@ -659,7 +659,7 @@ namespace GarlaTia.DevicePlugIn
                             }
                         } // for (int i=0; i<xmlConfigFiles.Count; i++)
 
-                    } // if (res == LonWorksFTP.FtpResult.Success)
+                    } // if (res == LonWorksFTP.FtpResult.Ok)
                     else
                     {
                         // Any failed write ends the chain, and the remaining files keep their

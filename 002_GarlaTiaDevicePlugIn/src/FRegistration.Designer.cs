@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Resources;
+using Echelon.Plugins.LNS.Framework;
 namespace GarlaTia.DevicePlugIn
 {
     public partial class FRegistration

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 using Echelon.LNS.Interop;
 
-using GarlaTia.DevicePlugIn.Config;
+using static GarlaTia.DevicePlugIn.Config;
 
 using DevExpress.Data;
 using DevExpress.Utils;

@@ -1,4 +1,5 @@
 using DevExpress.XtraEditors;
+using DevExpress.XtraTab;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;

@@ -92,7 +92,7 @@ namespace GarlaTia.DevicePlugIn.Forms
                 Config.LONConfig.gateObj[m_id].UseFb = Convert.ToBoolean(rowUseFb.Properties.Value);
                 // The combo index is cast to byte, so the item order of riExtEvent is the stored
                 // value: inserting or reordering items changes what is saved.
-                Config.LONConfig.gateObj[m_id].ExternalEventFunction = (byte)Utility.GetRepositoryItemComboBoxIndex(riExtEvent, rowExtEvent.Properties.Value);
+                Config.LONConfig.gateObj[m_id].ExternalEventFunction = (byte)Utility.GetRepositoryItemComboBoxIndex(riExtEvent, rowExtEvent.Properties.Value, false);
                 // riTimer steps in 0.1 (Increment scale 1) and caps at 6553.5, so these decimals
                 // carry one decimal place.
                 Config.LONConfig.gateObj[m_id].ReaderFilter_1 = Convert.ToDecimal(rowReaderFilter_1.Properties.Value);

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using DevExpress.Data;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.TableLayout;
-using GarlaTia.DevicePlugIn.Config;
+using static GarlaTia.DevicePlugIn.Config;
 using DevExpress.XtraVerticalGrid.Events;
 
 
