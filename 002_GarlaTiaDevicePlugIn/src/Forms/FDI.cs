@@ -52,6 +52,35 @@ namespace GarlaTia.DevicePlugIn.Forms
         }
 
         /// <summary>
+        /// Loads input id into the grid. The User values take the type and length of the device's
+        /// nvoDIUserValue NV of the same input, which the device can change.
+        /// </summary>
+        public override void InitControls(int id)
+        {
+            m_id = id;
+            m_Init = true;
+
+            user_nv = m_Parent.m_device.Interface.NetworkVariables.ItemByProgrammaticName(string.Format("nvoDIUserValue[{0}]", m_id));
+
+            rowDIType.Properties.Value = Utility.GetRepositoryItemComboBoxValue(riDIType, LONConfig.diObj[m_id].Type);
+            rowOnTimer.Properties.Value = LONConfig.diObj[m_id].OnDelay;
+            rowOffTimer.Properties.Value = LONConfig.diObj[m_id].OffDelay;
+            rowFunctionSwitch.Properties.Value = Utility.GetRepositoryItemComboBoxValue(riDIFunction, LONConfig.diObj[m_id].SwitchFunction);
+            rowOnSwitch.Properties.Value = FDPEditor.FormatSNVT(95, 2, LONConfig.diObj[m_id].SwitchOn);
+            rowOffSwitch.Properties.Value = FDPEditor.FormatSNVT(95, 2, LONConfig.diObj[m_id].SwitchOff);
+            rowFunctionUser.Properties.Value = Utility.GetRepositoryItemComboBoxValue(riDIFunction, LONConfig.diObj[m_id].UserFunction);
+            rowOnUser.Properties.Value = FDPEditor.FormatSNVT(user_nv.SnvtId, user_nv.Length, LONConfig.diObj[m_id].UserOn);
+            rowOffUser.Properties.Value = FDPEditor.FormatSNVT(user_nv.SnvtId, user_nv.Length, LONConfig.diObj[m_id].UserOff);
+            rowMaxSendT_Switch.Properties.Value = LONConfig.diObj[m_id].nvoDIValue_MaxSendT;
+            rowMaxSendT_User.Properties.Value = LONConfig.diObj[m_id].nvoDIUserValue_MaxSendT;
+
+            // Called with m_Init still set, so it only refreshes which rows are enabled.
+            gridParam_CellValueChanged(null, null);
+
+            m_Init = false;
+        }
+
+        /// <summary>
         /// Copies every row back into LONConfig.diObj[m_id] unless m_Init is set, then recomputes
         /// which rows are enabled. The enabling step runs even during initialisation, so loading
         /// values also refreshes the greyed-out state.

@@ -469,6 +469,28 @@ namespace GarlaTia
       public event FtpFileWriteHandler OnFileWrite;
 
       /// <summary>
+      /// Opens the message monitor point through which the transfer messages (code LWFTP_MSG_CODE)
+      /// go to the device; the device's answers come back through the server's update event.
+      /// </summary>
+      public LonWorksFTP(ref Echelon.LNS.Interop.LcaObjectServer server, ref Echelon.LNS.Interop.LcaSystem system, ref Echelon.LNS.Interop.LcaAppDevice device)
+      {
+        mServer = server;
+        mSystem = system;
+        mDevice = device;
+        mNetwork = (Echelon.LNS.Interop.LcaNetwork)mSystem.Parent;
+
+        mMonitorSet = mNetwork.MonitorSets.Add("LWFTP");
+        mMsgMonitorPoint = mMonitorSet.MsgMonitorPoints.Add("LWFTP", mDevice, LWFTP_MSG_CODE);
+        mServer.OnMsgMonitorPointUpdateEvent += OnMsgMonitorPointUpdateEvent;
+
+        mFtpFiles = new List<FtpFile>();
+        mActiveCmd = FtpCommand.Nop;
+        mTimeout = new System.Windows.Forms.Timer();
+        mTimeout.Interval = RETRY_TIMEOUT;
+        mTimeout.Tick += TimeoutExpired;
+      }
+
+      /// <summary>
       /// This function launches the directory lookup. Files contained within
       /// device can be indentified with there file index
       /// </summary>
@@ -946,6 +968,19 @@ namespace GarlaTia
       private static Echelon.LNS.Interop.LcaNetworkVariable nvoHostInfo;
       private static Echelon.LNS.Interop.LcaNetworkVariable nviRequest;
       private static Echelon.LNS.Interop.LcaAppDevice mDevice;
+
+      /// <summary>
+      /// Takes the device's host info and request NVs; the firmware lists the host info NV as
+      /// nvoAccessInfo.
+      /// </summary>
+      public static void Initialize(ref Echelon.LNS.Interop.LcaAppDevice device)
+      {
+        Echelon.LNS.Interop.LcaNetworkVariables nvs = device.Interface.NetworkVariables;
+
+        mDevice = device;
+        nvoHostInfo = nvs.ItemByProgrammaticName("nvoAccessInfo");
+        nviRequest = nvs.ItemByProgrammaticName("nviRequest");
+      }
 
       /// <summary>
       /// Function call when host is decommissioned
