@@ -29,7 +29,10 @@ namespace Plugin.Tests
         static PluginJobsTests()
         {
             // A registry of the tests' own, where the stand-in enters its LonWorks folder.
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "lns-registry-" + Guid.NewGuid().ToString("N")));
+            string registry = Path.Combine(Path.GetTempPath(), "plugin-tests-registry");
+            if (Directory.Exists(registry))
+                Directory.Delete(registry, true);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
         }
 
         public PluginJobsTests()
