@@ -157,7 +157,7 @@ namespace DevExpress.XtraEditors
             button.Click += (s, e) =>
             {
                 OnClick(e);
-                ButtonClick?.Invoke(this, new ButtonPressedEventArgs(Properties.Buttons.Count > 0 ? Properties.Buttons[0] : null));
+                ButtonClick?.Invoke(this, new ButtonPressedEventArgs());
             };
             properties.Changed += delegate { Apply(); };
             Apply();
@@ -416,11 +416,7 @@ namespace DevExpress.XtraEditors.Controls
         public ButtonPredefines Kind { get; private set; }
     }
 
-    public class ButtonPressedEventArgs : EventArgs
-    {
-        public ButtonPressedEventArgs(EditorButton button) { Button = button; }
-        public EditorButton Button { get; private set; }
-    }
+    public class ButtonPressedEventArgs : EventArgs { }
 
     public delegate void ButtonPressedEventHandler(object sender, ButtonPressedEventArgs e);
 }
