@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 using Echelon.LNS.Interop;
 
-using GarlaTia.DevicePlugIn.Config;
+using static GarlaTia.DevicePlugIn.Config;
 
 using DevExpress.Data;
 using DevExpress.Utils;
@@ -49,6 +49,35 @@ namespace GarlaTia.DevicePlugIn.Forms
             usParamDesc.SetRowCount(0);
             usParamDesc.SetRowCount(1);
             Update();
+        }
+
+        /// <summary>
+        /// Loads input id into the grid. The User values take the type and length of the device's
+        /// nvoDIUserValue NV of the same input, which the device can change.
+        /// </summary>
+        public override void InitControls(int id)
+        {
+            m_id = id;
+            m_Init = true;
+
+            user_nv = m_Parent.m_device.Interface.NetworkVariables.ItemByProgrammaticName(string.Format("nvoDIUserValue[{0}]", m_id));
+
+            rowDIType.Properties.Value = Utility.GetRepositoryItemComboBoxValue(riDIType, LONConfig.diObj[m_id].Type);
+            rowOnTimer.Properties.Value = LONConfig.diObj[m_id].OnDelay;
+            rowOffTimer.Properties.Value = LONConfig.diObj[m_id].OffDelay;
+            rowFunctionSwitch.Properties.Value = Utility.GetRepositoryItemComboBoxValue(riDIFunction, LONConfig.diObj[m_id].SwitchFunction);
+            rowOnSwitch.Properties.Value = FDPEditor.FormatSNVT(95, 2, LONConfig.diObj[m_id].SwitchOn);
+            rowOffSwitch.Properties.Value = FDPEditor.FormatSNVT(95, 2, LONConfig.diObj[m_id].SwitchOff);
+            rowFunctionUser.Properties.Value = Utility.GetRepositoryItemComboBoxValue(riDIFunction, LONConfig.diObj[m_id].UserFunction);
+            rowOnUser.Properties.Value = FDPEditor.FormatSNVT(user_nv.SnvtId, user_nv.Length, LONConfig.diObj[m_id].UserOn);
+            rowOffUser.Properties.Value = FDPEditor.FormatSNVT(user_nv.SnvtId, user_nv.Length, LONConfig.diObj[m_id].UserOff);
+            rowMaxSendT_Switch.Properties.Value = LONConfig.diObj[m_id].nvoDIValue_MaxSendT;
+            rowMaxSendT_User.Properties.Value = LONConfig.diObj[m_id].nvoDIUserValue_MaxSendT;
+
+            // Called with m_Init still set, so it only refreshes which rows are enabled.
+            gridParam_CellValueChanged(null, null);
+
+            m_Init = false;
         }
 
         /// <summary>
