@@ -115,7 +115,7 @@ namespace Firmware.Tests
             Assert.Contains("Hardware           : Colibri iMX6 Solo", info);
             Assert.Contains("Firmware version   : 1.0.0", info);
             Assert.Contains("Gateway Communication Server  : RUNNING", info);
-            Assert.Contains("Periodic Task                 : RUNNING   6 Task(s) scheduled", info);
+            Assert.Contains("Periodic Task                 : RUNNING   2 Task(s) scheduled", info);
             Ask("");
         }
 
