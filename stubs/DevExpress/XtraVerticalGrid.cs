@@ -319,11 +319,12 @@ namespace DevExpress.XtraVerticalGrid.Rows
             pending = false;
         }
 
-        /// <summary>A user edit: pending until posted; the repository item's EditValueChanged
+        /// <summary>A user edit (the editor has the focus; a form that walks its controls and sets
+        /// their Text makes none): pending until posted; the repository item's EditValueChanged
         /// handlers may post it at once through CloseEditor.</summary>
         void OnEdited(object sender, EventArgs e)
         {
-            if (showing)
+            if (showing || !Editor.ContainsFocus)
                 return;
             pending = true;
             Properties.RowEdit.RaiseEditValueChanged(Editor);
