@@ -323,6 +323,7 @@ namespace ZallaNex
                     if (file.EndsWith(DELETE_MARK))
                     {
                         orgFileName = file.Remove(file.Length - DELETE_MARK.Length, DELETE_MARK.Length);
+                        File.Delete(orgFileName);
                         File.Move(file, orgFileName);
                     }
                 }
