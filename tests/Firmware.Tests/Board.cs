@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -17,8 +18,10 @@ namespace Firmware.Tests
         public static readonly string Top = FindTop();
         public readonly string Run;
         public readonly int HttpPort = FreePort(), GtwPort = FreePort();
+        /// <summary>The network side of the LonWorks chip stand-in.</summary>
+        public readonly int LonNetPort = FreePort();
         Process start;
-        FileStream console;
+        FileStream console, keyboard;
         readonly StringBuilder output = new StringBuilder();
         int seen;
 
@@ -61,11 +64,14 @@ namespace Firmware.Tests
             psi.RedirectStandardInput = true;
             psi.EnvironmentVariables["GARLATIA_RUN"] = Run;
             psi.EnvironmentVariables["GARLATIA_BUILD"] = Path.Combine(Top, "001_ZallaNex", "bin", "Debug", "net48");
+            psi.EnvironmentVariables["GARLATIA_LON_NET_PORT"] = LonNetPort.ToString();
             start = Process.Start(psi);
             string peer = Path.Combine(Run, "COM1.peer");
             for (int i = 0; i < 600 && !File.Exists(peer); i++)
                 Thread.Sleep(50);
-            console = new FileStream(peer, FileMode.Open, FileAccess.ReadWrite);
+            // One stream each way: a FileStream's buffer is not shared safely between a reading and a writing thread.
+            console = new FileStream(peer, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            keyboard = new FileStream(peer, FileMode.Open, FileAccess.Write, FileShare.ReadWrite);
             Thread reader = new Thread(() =>
             {
                 byte[] buf = new byte[4096];
@@ -91,8 +97,8 @@ namespace Firmware.Tests
         public void Type(string keys)
         {
             byte[] b = Encoding.ASCII.GetBytes(keys);
-            console.Write(b, 0, b.Length);
-            console.Flush();
+            keyboard.Write(b, 0, b.Length);
+            keyboard.Flush();
         }
 
         /// <summary>Waits for text in what the console printed since the last Expect, and returns that part.</summary>
@@ -135,8 +141,10 @@ namespace Firmware.Tests
             }
             if (console != null)
                 console.Dispose();
+            if (keyboard != null)
+                keyboard.Dispose();
             start = null;
-            console = null;
+            console = keyboard = null;
         }
 
         public void Dispose()
@@ -160,6 +168,129 @@ namespace Firmware.Tests
             while (!File.Exists(Path.Combine(dir, "GarlaTia.sln")))
                 dir = Path.GetDirectoryName(dir);
             return dir;
+        }
+    }
+
+    /// <summary>
+    /// A node of the LonWorks network, on the network side of the chip stand-in (port
+    /// Board.LonNetPort): it writes the firmware's input NVs, sends it explicit messages, and sees
+    /// the frames [code, length, payload...] that the firmware sends on the network.
+    /// </summary>
+    public class LonNode : IDisposable
+    {
+        public readonly byte Subnet, Node;
+        readonly TcpClient tcp;
+        readonly NetworkStream stream;
+        readonly BlockingCollection<byte[]> frames = new BlockingCollection<byte[]>();
+
+        public LonNode(int port, byte subnet, byte node)
+        {
+            Subnet = subnet;
+            Node = node;
+            tcp = new TcpClient("127.0.0.1", port);
+            stream = tcp.GetStream();
+            Thread reader = new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        byte[] f = new byte[2];
+                        Read(f, 0, 2);
+                        Array.Resize(ref f, f[1]);
+                        Read(f, 2, f.Length - 2);
+                        frames.Add(f);
+                    }
+                }
+                catch
+                {
+                }
+            });
+            reader.IsBackground = true;
+            reader.Start();
+        }
+
+        void Read(byte[] buf, int at, int n)
+        {
+            for (int r; n > 0; at += r, n -= r)
+                if ((r = stream.Read(buf, at, n)) <= 0)
+                    throw new EndOfStreamException();
+        }
+
+        public void Send(byte code, params byte[] payload)
+        {
+            byte[] f = new byte[payload.Length + 2];
+            f[0] = code;
+            f[1] = (byte)f.Length;
+            payload.CopyTo(f, 2);
+            stream.Write(f, 0, f.Length);
+        }
+
+        /// <summary>Writes the firmware's input NV (NV_VALUE).</summary>
+        public void WriteNV(int index, params byte[] value)
+        {
+            byte[] p = new byte[value.Length + 2];
+            p[0] = (byte)index;
+            p[1] = (byte)value.Length;
+            value.CopyTo(p, 2);
+            Send(0x0A, p);
+        }
+
+        /// <summary>Sends an unacknowledged explicit message from this node (MSG_IN).</summary>
+        public void Message(byte code, params byte[] data)
+        {
+            byte[] p = new byte[data.Length + 7];
+            p[0] = code;
+            p[1] = 2;
+            p[4] = Subnet;
+            p[5] = Node;
+            p[6] = (byte)data.Length;
+            data.CopyTo(p, 7);
+            Send(0x0E, p);
+        }
+
+        /// <summary>The value of a firmware NV that the chip holds (QUERY_NV).</summary>
+        public byte[] QueryNV(int index)
+        {
+            Send(0x06, (byte)index);
+            byte[] f = Next(0x0A, x => x[2] == index);
+            byte[] value = new byte[f[3]];
+            Array.Copy(f, 4, value, 0, value.Length);
+            return value;
+        }
+
+        /// <summary>The next frame of this code that matches, waiting up to the time.</summary>
+        public byte[] Next(byte code, Func<byte[], bool> match = null, int seconds = 10)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            byte[] f;
+            while (frames.TryTake(out f, Math.Max(0, (int)(end - DateTime.Now).TotalMilliseconds)))
+                if ((f[0] == code) && ((match == null) || match(f)))
+                    return f;
+            throw new TimeoutException(string.Format("No frame {0:X2} from the network within {1} s", code, seconds));
+        }
+
+        /// <summary>The value of the next update that the firmware propagates for its NV (SEND_NV).</summary>
+        public byte[] NextNV(int index, int seconds = 10)
+        {
+            byte[] f = Next(0x08, x => (x[2] == index) && (x[4] == 1), seconds);
+            byte[] value = new byte[f[3]];
+            Array.Copy(f, 5, value, 0, value.Length);
+            return value;
+        }
+
+        /// <summary>The data of the next explicit message the firmware sends to this node (MSG_OUT).</summary>
+        public byte[] Reply(int seconds = 10)
+        {
+            byte[] f = Next(0x0F, x => (x[9] == Subnet) && (x[10] == Node), seconds);
+            byte[] data = new byte[f[11]];
+            Array.Copy(f, 12, data, 0, data.Length);
+            return data;
+        }
+
+        public void Dispose()
+        {
+            tcp.Close();
         }
     }
 }
