@@ -20,6 +20,7 @@ namespace Firmware.Tests
                 Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "registry"));
             FileSystem.Initialize();
             SysLog.Initialize();
+            // The access database's password comes from the board's MAC address
             Assert.Equal(0, SysConfig.Initialize());
             Assert.True(FilesSQL.Initialize() >= 0);
             SysConfig.SetLogMaxDays(2);
