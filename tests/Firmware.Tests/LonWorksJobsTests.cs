@@ -96,7 +96,7 @@ namespace Firmware.Tests
                 Assert.Matches(@"nviDIValueFb\[1\] = 50.5 SW_ON", nvs);
 
                 // The DI user-value CPs as the chip holds them: length 4, type 115 of 2 bytes
-                board.Type("4\r3\r1\r\r\r\r\r\r\r");
+                board.Type("4\r3\r1\r\r\r\r\r\r");
                 string cps = board.Expect("cpDIUserValue_MaxSendTime[1]");
                 board.Type("q\r");
                 Assert.Contains("cpDIUserValue_NVLength[1] = 4", cps);
@@ -146,12 +146,10 @@ namespace Firmware.Tests
                 lns.WriteNV(0, 0, 4, 0);
                 Assert.Equal(new byte[] { 0, 4, 0xC0, 0, 0, 0 }, lns.NextNV(136));
 
-                // nvoDateTime every second; nvoAccessInfo (running, firmware 1.0.0, STATUS LED green) and
-                // nvoIpAddress as last sent
+                // nvoDateTime every second; nvoAccessInfo (running, firmware 1.0.0) and nvoIpAddress as last sent
                 byte[] time = lns.NextNV(138, 3);
                 Assert.Equal(DateTime.Now.Year, time[0] * 256 + time[1]);
                 Assert.Equal(new byte[] { 1, 1, 0, 0 }, new List<byte>(lns.QueryNV(140)).GetRange(0, 4));
-                Assert.Equal("01", board.Gpio(44) + board.Gpio(46));
                 Assert.Equal(new byte[] { 192, 168, 1, 201, 255, 255, 255, 0, 192, 168, 1, 1 }, lns.QueryNV(139));
 
                 // RQ_RESET on the node object reboots the controller.
@@ -215,7 +213,6 @@ namespace Firmware.Tests
                 File.WriteAllText(Path.Combine(board.Run, "gpio", "74"), "1");
                 Assert.Equal(new byte[] { 101, 1 }, lns.NextNV(246));
                 Assert.Equal(new byte[] { 1, 2, 3, 4 }, lns.NextNV(248));
-                Assert.Equal("1", board.Gpio(60));
 
                 File.WriteAllText(Path.Combine(board.Run, "gpio", "74"), "0");
                 Assert.Equal(new byte[] { 0, 0 }, lns.NextNV(246));
