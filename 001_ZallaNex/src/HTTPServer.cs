@@ -86,12 +86,12 @@ namespace ZallaNex
                         httpSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, 500);
                         WebRequest httpRequest = null;
                         bool connectionClosed = false;
-                        int len = 0;
+                        int len = 0, held = 0;
                         while (true)
                         {
                             try
                             {
-                                len = httpSocket.Receive(buffer, 0, buffer.Length, SocketFlags.None);
+                                len = held + httpSocket.Receive(buffer, held, buffer.Length - held, SocketFlags.None);
                                 Thread.Sleep(2);
                                 while (httpSocket.Available > 0)
                                 {
@@ -100,7 +100,7 @@ namespace ZallaNex
                                 }
                             }
                             catch { }
-                            if (len == 0)
+                            if (len == held)
                             {
                                 httpSocket.Shutdown(SocketShutdown.Both);
                                 httpSocket.Close();
@@ -122,6 +122,7 @@ namespace ZallaNex
                                 ((IPEndPoint)httpSocket.RemoteEndPoint).Address);
                             if (httpRequest.ExpectContinue)
                             {
+                                held = len;     // the body follows the header already held
                                 SendHeader(null, 0, StatusCode.Continue);
                             }
                             else
