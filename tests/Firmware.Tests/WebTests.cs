@@ -71,6 +71,7 @@ namespace Firmware.Tests
         {
             string page = Get("/device_info.html", null);
             Assert.Contains("<td>HTTP server</td><td>RUNNING</td>", page);
+            Assert.Contains("<td>LON driver</td><td>RUNNING</td>", page);
             Assert.Contains("<td>Firmware</td><td>GarlaTia</td>", page);
             Assert.Contains("Task(s) scheduled", page);
             Assert.DoesNotContain("<%", page);
@@ -149,9 +150,15 @@ namespace Firmware.Tests
         [Fact]
         public void LonConfigShowsTheInterfaceAndSendsTheServicePin()
         {
-            string page = Get("/security/lon_config.html?cmd_type=send_service_pin");
-            Assert.Contains("<td>Transceiver</td><td>FTT-10</td>", page);
-            Assert.DoesNotContain("<%", page);
+            using (LonNode lns = new LonNode(board.LonNetPort, 2, 1))
+            {
+                string page = Get("/security/lon_config.html?cmd_type=send_service_pin");
+                Assert.Contains("<td>Transceiver</td><td>FTT-10</td>", page);
+                Assert.Contains("<td>Program ID</td><td>9F:FF:B1:32:32:84:04:00</td>", page);
+                Assert.Contains("<td>State</td><td>Configured_Online</td>", page);
+                Assert.DoesNotContain("<%", page);
+                Assert.Equal(0x0D, lns.Next(0x0D)[0]);
+            }
         }
 
         [Fact]
