@@ -11,8 +11,14 @@ namespace Firmware.Tests
     /// <summary>The board, once its start has settled (the service console shows its menu).</summary>
     public class WebBoard : Board
     {
-        public WebBoard()
+        public WebBoard() : base(false)
         {
+            // The VNC server: a program on this machine that runs until it is stopped
+            string vnc = Path.Combine(Run, "vnc");
+            File.WriteAllText(vnc, "#!/bin/sh\nwhile :; do sleep 1; done\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + vnc).WaitForExit();
+            SetRegistry("software/omnibus", "VNCPath", "string", vnc);
+            Start();
             Expect("cmd>", 120);
         }
     }
@@ -123,6 +129,13 @@ namespace Firmware.Tests
             // The board's own ports back, for a later reboot
             Get(string.Format("/security/network_config.html?cmd_type=save_http&http_enabled=1&http_port={0}", board.HttpPort));
             Get(string.Format("/security/network_config.html?cmd_type=save_gtw&gtw_port={0}&gtw_timeout=30", board.GtwPort));
+        }
+
+        [Fact]
+        public void VncCommandStartsAndStopsTheVncServer()
+        {
+            Assert.Contains("VNC server RUNNING <input type=\"submit\" value=\"Stop\">", Get("/security/system_config.html?cmd_type=cmd_vnc"));
+            Assert.Contains("VNC server STOPPED <input type=\"submit\" value=\"Start\">", Get("/security/system_config.html?cmd_type=cmd_vnc"));
         }
 
         [Fact]
