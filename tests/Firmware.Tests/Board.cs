@@ -59,7 +59,8 @@ namespace Firmware.Tests
 
         public void Start()
         {
-            ProcessStartInfo psi = new ProcessStartInfo("/bin/bash", Path.Combine(Top, "stubs", "board", "start"));
+            // A session of its own, so that Stop ends the whole board: ports, stand-ins and firmware.
+            ProcessStartInfo psi = new ProcessStartInfo("setsid", "/bin/bash " + Path.Combine(Top, "stubs", "board", "start"));
             psi.UseShellExecute = false;
             psi.RedirectStandardInput = true;
             psi.EnvironmentVariables["GARLATIA_RUN"] = Run;
@@ -137,7 +138,8 @@ namespace Firmware.Tests
             if (start != null && !start.HasExited)
             {
                 Process.Start("kill", "-TERM " + start.Id).WaitForExit();
-                start.WaitForExit(10000);
+                if (!start.WaitForExit(10000))
+                    Process.Start("kill", "-KILL -- -" + start.Id).WaitForExit();
             }
             if (console != null)
                 console.Dispose();
