@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -21,6 +22,7 @@ namespace Firmware.Tests
         FileStream console;
         readonly StringBuilder output = new StringBuilder();
         int seen;
+        readonly Dictionary<string, int> deviceSeen = new Dictionary<string, int>();
 
         public Board(bool start = true)
         {
@@ -52,6 +54,43 @@ namespace Firmware.Tests
         {
             string f = Path.Combine(Run, "gpio", pin.ToString());
             return File.Exists(f) ? File.ReadAllText(f).Trim() : "0";
+        }
+
+        /// <summary>Writes a file of the runtime folder's config folder (before the start, or to upload it).</summary>
+        public void Config(string name, string text)
+        {
+            Directory.CreateDirectory(Path.Combine(Run, "config"));
+            File.WriteAllText(Path.Combine(Run, "config", name), text);
+        }
+
+        /// <summary>A user's action on the device of a reader/lock port (COM2, COM3), a line on its named pipe.</summary>
+        public void Device(string port, string action)
+        {
+            using (FileStream pipe = new FileStream(Path.Combine(Run, port + ".in"), FileMode.Open, FileAccess.Write))
+            {
+                byte[] b = Encoding.ASCII.GetBytes(action + "\n");
+                pipe.Write(b, 0, b.Length);
+            }
+        }
+
+        /// <summary>Waits for text in what the device of a port printed since the last wait on it, and returns that part.</summary>
+        public string ExpectDevice(string port, string text, int seconds = 10)
+        {
+            string file = Path.Combine(Run, port + ".out");
+            int from;
+            deviceSeen.TryGetValue(port, out from);
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); ; Thread.Sleep(100))
+            {
+                string all = File.Exists(file) ? File.ReadAllText(file) : "";
+                int at = all.IndexOf(text, Math.Min(from, all.Length), StringComparison.Ordinal);
+                if (at >= 0)
+                {
+                    deviceSeen[port] = at + text.Length;
+                    return all.Substring(from, at + text.Length - from);
+                }
+                if (DateTime.Now > end)
+                    throw new TimeoutException(string.Format("'{0}' not seen; the device on {1} printed:\n{2}", text, port, all.Substring(Math.Min(from, all.Length))));
+            }
         }
 
         public void Start()
