@@ -372,6 +372,8 @@ namespace ZallaNex
                 {
                     try
                     {
+                        // The link the server closed (keep-alive timeout) holds the port in TIME_WAIT
+                        gtwServer.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                         gtwServer.Start();
                         sequenceFlag = Sequence.SEQ_NONE;
 
