@@ -59,12 +59,12 @@ namespace Firmware.Tests
                 Assert.Equal(Gateway.Ok(0x04), gtw.Send(Gateway.Badge(45678, pin: 4321)));
             }
 
-            /// <summary>A driver's view (5, then a or b) with its devices, Enter on each.</summary>
-            public string DriverView(string key, int devices = 3)
+            /// <summary>A view of the access menu (5) through its keys, up to the menu's next prompt.</summary>
+            public string View(string keys)
             {
                 Type("5\r");
                 Expect("cmd> ");
-                Type(key + "\r" + new string('\r', devices + 1));
+                Type(keys);
                 string view = Expect("cmd> ");
                 Type("q\r");
                 Expect("cmd> ");
@@ -80,20 +80,6 @@ namespace Firmware.Tests
                 Expect("cmd> ");
                 return info;
             }
-
-            /// <summary>The newest ten events (5, 6).</summary>
-            public string Events()
-            {
-                Type("5\r");
-                Expect("cmd> ");
-                Type("6\r");
-                Expect("not notified");
-                Type("\rx");
-                string events = Expect("cmd> ");
-                Type("q\r");
-                Expect("cmd> ");
-                return events;
-            }
         }
 
         readonly SerialBoard board;
@@ -103,10 +89,22 @@ namespace Firmware.Tests
             this.board = board;
         }
 
+        /// <summary>A driver's view (a or b), Enter on its header and each of its three devices.</summary>
+        string DriverView(string key)
+        {
+            return board.View(key + "\r\r\r\r\r");
+        }
+
         /// <summary>A device's part of a driver view: 0 the first.</summary>
         string Device(string key, int device)
         {
-            return Regex.Split(board.DriverView(key), @"(?:Aperio Lock|OSDP Device) \[")[device + 1];
+            return Regex.Split(DriverView(key), @"(?:Aperio Lock|OSDP Device) \[")[device + 1];
+        }
+
+        /// <summary>The newest ten events.</summary>
+        string Events()
+        {
+            return board.View("6\r\rx");
         }
 
         /// <summary>What a view shows once it matches the pattern, or its last look after the time.</summary>
@@ -122,7 +120,7 @@ namespace Firmware.Tests
         [Fact]
         public void AperioLockComesOnlineInTheDriverView()
         {
-            string view = board.DriverView("a");
+            string view = DriverView("a");
             Assert.Contains("Driver type : APERIO", view);
             Assert.Contains("Running     : YES", view);
             string lock1 = Regex.Split(view, @"Aperio Lock \[")[1];
@@ -151,7 +149,7 @@ namespace Firmware.Tests
             board.Device("COM2", "battery 1 low");
             board.Device("COM2", "online 1 off");
             Assert.Contains("Battery Status    : Low", Until(() => Device("a", 0), "Off-line", 5));
-            string events = board.Events();
+            string events = Events();
             Assert.Matches(@"Gate\[0\], Reader\[0\] *Code: BatteryStatus *Data: Battery LOW ", events);
             Assert.Matches(@"Gate\[0\], Reader\[0\] *Code: OnOffLine *Data: OFF-Line ", events);
             board.Device("COM2", "battery 1 good");
@@ -165,7 +163,7 @@ namespace Firmware.Tests
             board.Device("COM2", "tamper 1 on");
             Assert.Contains("Tamper Status     : Alarm", Until(() => Device("a", 0), "Alarm", 5));
             string sabotage = @"Sender: Gate\[0\] *Code: SabotageAlarm ";
-            Assert.Matches(sabotage, Until(board.Events, sabotage, 5));
+            Assert.Matches(sabotage, Until(Events, sabotage, 5));
             board.Device("COM2", "tamper 1 off");
             Until(() => Device("a", 0), "Tamper Status     : Normal", 5);
         }
@@ -174,10 +172,10 @@ namespace Firmware.Tests
         public void AperioLockSilentFor30SecondsRaisesTheCommunicationAlarm()
         {
             Assert.Contains("Communication     : Error", Until(() => Device("a", 2), "Error", 60));
-            Assert.Matches(@"Sender: Gate\[2\] *Code: APERIOCommStatus *Data: Error ", board.Events());
+            Assert.Matches(@"Sender: Gate\[2\] *Code: APERIOCommStatus *Data: Error ", Events());
             board.Device("COM2", "silent 3 off");
             string ok = @"Sender: Gate\[2\] *Code: APERIOCommStatus *Data: OK ";
-            Assert.Matches(ok, Until(board.Events, ok, 10));
+            Assert.Matches(ok, Until(Events, ok, 10));
             Assert.Contains("Communication     : OK", Device("a", 2));
         }
 
@@ -202,7 +200,7 @@ namespace Firmware.Tests
             board.Device("COM3", "tamper 0 on");
             Assert.Contains("Tamper Status     : Alarm", Until(() => Device("b", 0), "Alarm", 5));
             string sabotage = @"Sender: Gate\[3\] *Code: SabotageAlarm ";
-            Assert.Matches(sabotage, Until(board.Events, sabotage, 6));
+            Assert.Matches(sabotage, Until(Events, sabotage, 6));
             board.Device("COM3", "tamper 0 off");
             Until(() => Device("b", 0), "Tamper Status     : Normal", 5);
         }
@@ -211,10 +209,10 @@ namespace Firmware.Tests
         public void OsdpReaderSilentFor10SecondsRaisesTheCommunicationAlarm()
         {
             Assert.Contains("Communication     : Error", Until(() => Device("b", 2), "Error", 30));
-            Assert.Matches(@"Sender: Gate\[4\] *Code: OSDPCommStatus *Data: Error ", board.Events());
+            Assert.Matches(@"Sender: Gate\[4\] *Code: OSDPCommStatus *Data: Error ", Events());
             board.Device("COM3", "silent 2 off");
             string ok = @"Sender: Gate\[4\] *Code: OSDPCommStatus *Data: OK ";
-            Assert.Matches(ok, Until(board.Events, ok, 10));
+            Assert.Matches(ok, Until(Events, ok, 10));
         }
 
         [Fact]
