@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -162,7 +163,10 @@ namespace Firmware.Tests
         }
     }
 
-    /// <summary>The board of the gateway and access-control tests, one for both classes.</summary>
+    /// <summary>
+    /// The board of the gateway and access-control tests, one for both classes. Its readers give
+    /// facility code 123 and a 5-digit badge; gate 1 has door feedback, gate 3 watches reader 1.
+    /// </summary>
     public class Controller : Board
     {
         public readonly Gateway Gtw;
@@ -170,9 +174,31 @@ namespace Firmware.Tests
         public Controller() : base(false)
         {
             SetRegistry("software/omnibus", "OmniGTWTimeout", "int", "5000");
+            string gates = "";
+            for (int gate = 0; gate < 4; gate++)
+                gates += string.Format("<LMObj Name=\"Gate\" Id=\"{0}\"><BadgeFormat Id=\"0\">FFFBBBBB</BadgeFormat><BadgeFormat Id=\"1\">FFFBBBBB</BadgeFormat>" +
+                    "<FacilityCodes><FC>123</FC></FacilityCodes><GateConfig>{1}</GateConfig></LMObj>", gate,
+                    gate == 1 ? "<UseFb>1</UseFb><NoTransitAlmDuration>10</NoTransitAlmDuration>" : gate == 3 ? "<CommControl><Timeout>2</Timeout><Reader1>1</Reader1></CommControl>" : "");
+            Directory.CreateDirectory(Path.Combine(Run, "config"));
+            File.WriteAllText(Path.Combine(Run, "config", "lon_config.xml"), "<LONConfig>" + gates + "</LONConfig>");
             Start();
             Expect("cmd> ", 90);
+            Settle();
             Gtw = new Gateway(GtwPort);
+        }
+
+        /// <summary>Waits until the firmware has sent the NV updates it queues at its start (1 s with none but the clock's and the host info's).</summary>
+        public void Settle()
+        {
+            using (LonNode node = new LonNode(LonNetPort, 2, 99))
+                try
+                {
+                    while (true)
+                        node.Next(0x08, f => f[2] != 138 && f[2] != 140, 1);
+                }
+                catch (TimeoutException)
+                {
+                }
         }
 
         /// <summary>Types a command line; what the console printed up to its next prompt.</summary>
@@ -413,6 +439,7 @@ namespace Firmware.Tests
             Assert.Equal(Gateway.Ok(0x18), gtw.Send(0x18));
             board.Expect("Rebooting (OmniGTW)", 10);
             board.Expect("cmd> ", 90);
+            board.Settle();
             Assert.Equal(0x01, gtw.Send(Gateway.KeepAlive())[0]);
         }
     }
