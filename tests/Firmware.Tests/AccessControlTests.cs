@@ -285,12 +285,14 @@ namespace Firmware.Tests
         public void SabotageAndLossOfCommunicationRaiseTheirAlarmsAndTheMasterAlarm()
         {
             Send(Gateway.Gate(1, 1));
+            Events();
             using (LonNode node = Node())
             {
                 node.WriteNV(67, On);
                 Await(node, 223, On);
                 node.WriteNV(67, Off);
                 Await(node, 223, Off);
+                Assert.Equal("112", Codes(Events()));
 
                 // Gate 3 watches its reader 1: 2 s without a frame from it is a loss of communication
                 Send(Gateway.Gate(3, 1));
