@@ -372,8 +372,6 @@ namespace ZallaNex
                 {
                     try
                     {
-                        // The link the server closed (keep-alive timeout) holds the port in TIME_WAIT
-                        gtwServer.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                         gtwServer.Start();
                         sequenceFlag = Sequence.SEQ_NONE;
 
