@@ -1,9 +1,6 @@
 using System;
 using System.Data.SQLite;
 using System.IO;
-using System.Net.Sockets;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using Xunit;
 using ZallaNex;
@@ -62,7 +59,8 @@ namespace Firmware.Tests
 
     /// <summary>
     /// The watcher of the configuration files and the LEDs, on one board started with the relay's
-    /// default state on and an Aperio lock on COM1 (the OS port COM2).
+    /// default state on and an Aperio lock on COM1 (the OS port COM2, played by the hub stand-in).
+    /// The USER LED is seen by the gateway's tests.
     /// </summary>
     public class HousekeepingTests : IClassFixture<HousekeepingTests.LedBoard>
     {
@@ -70,11 +68,8 @@ namespace Firmware.Tests
         {
             public LedBoard() : base(false)
             {
-                Directory.CreateDirectory(Path.Combine(Run, "config"));
-                File.WriteAllText(Path.Combine(Run, "config", "lon_config.xml"), "<LONConfig><LMObj Name=\"DO\"><Config><DefState>1</DefState></Config></LMObj></LONConfig>");
-                File.WriteAllText(Path.Combine(Run, "config", "com1_driver.xml"), AperioLock);
-                // A gateway that stops talking counts as gone after 2 s
-                SetRegistry("software/omnibus", "OmniGTWTimeout", "int", "2000");
+                Config("lon_config.xml", "<LONConfig><LMObj Name=\"DO\"><Config><DefState>1</DefState></Config></LMObj></LONConfig>");
+                Config("com1_driver.xml", AperioLock);
                 Start();
                 Expect("cmd> ", 120);
             }
@@ -108,45 +103,29 @@ namespace Firmware.Tests
             Assert.True(shown(), "pins " + string.Join(",", pinLevels));
         }
 
-        /// <summary>Reads the device side of a serial port in the background; with echo, sends each read back.</summary>
-        MemoryStream Listen(string port, bool echo)
+        [Fact]
+        public void ConfigFileWatcherReloadsTheDriver()
         {
-            MemoryStream received = new MemoryStream();
-            string peer = Path.Combine(board.Run, port + ".peer");
-            FileStream from = new FileStream(peer, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            FileStream to = new FileStream(peer, FileMode.Open, FileAccess.Write, FileShare.ReadWrite);
+            // What the firmware sends on the OS port COM3, where no device answers
+            MemoryStream polls = new MemoryStream();
+            FileStream port = new FileStream(Path.Combine(board.Run, "COM3.peer"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             new Thread(() =>
             {
                 byte[] buf = new byte[256];
                 try
                 {
-                    for (int n; (n = from.Read(buf, 0, buf.Length)) > 0; )
-                    {
-                        lock (received)
-                            received.Write(buf, 0, n);
-                        if (echo)
-                        {
-                            to.Write(buf, 0, n);
-                            to.Flush();
-                        }
-                    }
+                    for (int n; (n = port.Read(buf, 0, buf.Length)) > 0; )
+                        lock (polls)
+                            polls.Write(buf, 0, n);
                 }
                 catch
                 {
                 }
             }) { IsBackground = true }.Start();
-            return received;
-        }
 
-        [Fact]
-        public void ConfigFileWatcherReloadsTheDriver()
-        {
-            MemoryStream polls = Listen("COM3", false);
-            string file = Path.Combine(board.Run, "config", "com2_driver.xml");
-            File.WriteAllText(file, AperioLock);
-
+            board.Config("com2_driver.xml", AperioLock);
             board.Expect("com2_driver.xml] uploaded.", 10);
-            // The COM2 driver now polls its lock, on the OS port COM3
+            // The COM2 driver now polls its lock
             for (int i = 0; i < 100 && polls.Length == 0; i++)
                 Thread.Sleep(50);
             Assert.True(polls.Length > 0);
@@ -166,49 +145,23 @@ namespace Firmware.Tests
         }
 
         [Fact]
-        public void UserLedIsGreenWhileTheGatewayIsConnected()
+        public void ComLedIsGreenWithRepliesAndRedWithout()
         {
-            using (TcpClient gateway = new TcpClient("127.0.0.1", board.GtwPort))
-            {
-                // KEEP_ALIVE, then the answer to the challenge with the default key
-                NetworkStream s = gateway.GetStream();
-                DateTime now = DateTime.Now;
-                s.Write(new byte[] { 0x02, (byte)(now.Year - 1900), (byte)now.Month, (byte)now.Day, (byte)now.Hour, (byte)now.Minute, (byte)now.Second }, 0, 7);
-                byte[] challenge = new byte[17], answer = new byte[17];
-                for (int n = 0; n < 17; )
-                    n += s.Read(challenge, n, 17 - n);
-                answer[0] = 0xF1;
-                using (Aes aes = Aes.Create())
-                {
-                    aes.Mode = CipherMode.ECB;
-                    aes.Padding = PaddingMode.None;
-                    aes.CreateEncryptor(Encoding.ASCII.GetBytes("AUTH_KEY_16CHARS"), null).TransformBlock(challenge, 1, 16, answer, 1);
-                }
-                s.Write(answer, 0, 17);
-                WaitPins(50, "1", 48, "0");
-            }
-            WaitPins(50, "0", 48, "0");
-        }
-
-        [Fact]
-        public void ComLedIsRedWithoutRepliesAndGreenWithThem()
-        {
-            // The lock on COM1 does not answer
+            WaitPins(54, "1", 52, "0");
+            board.Device("COM2", "silent 1 on");
             WaitPins(52, "1", 54, "0");
-            // A reply in the bus's frame format: the request itself, sent back
-            Listen("COM2", true);
-            WaitPins(52, "0", 54, "1");
+            board.Device("COM2", "silent 1 off");
+            WaitPins(54, "1", 52, "0");
         }
 
         [Fact]
         public void StatusLedIsOrangeWhileAConfigFileIsWrong()
         {
             WaitPins(44, "0", 46, "1");
-            string file = Path.Combine(board.Run, "config", "tbs_driver.xml");
-            File.WriteAllText(file, "<NoDriver/>");
+            board.Config("tbs_driver.xml", "<NoDriver/>");
             board.Expect("Wrong config file format", 10);
             WaitPins(44, "1", 46, "1");
-            File.WriteAllText(file, "<TBSDriver><Enable>0</Enable></TBSDriver>");
+            board.Config("tbs_driver.xml", "<TBSDriver><Enable>0</Enable></TBSDriver>");
             WaitPins(44, "0", 46, "1");
         }
     }
