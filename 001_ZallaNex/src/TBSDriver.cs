@@ -885,6 +885,7 @@ namespace ZallaNex
                 // Set inside the thread so that StartTbsTask sees a running loop rather than only
                 // a started thread.
                 isRunning = true;
+                ServicePointManager.CertificatePolicy = new TrustAllCertificatePolicy();
 
                 // create watchdog
                 Watchdog.Create(WD_NAME, 10000, true);

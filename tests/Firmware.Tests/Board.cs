@@ -20,6 +20,8 @@ namespace Firmware.Tests
         public readonly int HttpPort = FreePort(), GtwPort = FreePort();
         /// <summary>The network side of the LonWorks chip stand-in.</summary>
         public readonly int LonNetPort = FreePort();
+        /// <summary>The TBS device stand-in's own loopback address (its port 8200 free).</summary>
+        public readonly string TbsAddr = FreeAddr();
         Process start;
         FileStream console, keyboard;
         readonly StringBuilder output = new StringBuilder();
@@ -66,6 +68,7 @@ namespace Firmware.Tests
             psi.EnvironmentVariables["GARLATIA_RUN"] = Run;
             psi.EnvironmentVariables["GARLATIA_BUILD"] = Path.Combine(Top, "001_ZallaNex", "bin", "Debug", "net48");
             psi.EnvironmentVariables["GARLATIA_LON_NET_PORT"] = LonNetPort.ToString();
+            psi.EnvironmentVariables["GARLATIA_TBS_ADDR"] = TbsAddr;
             start = Process.Start(psi);
             string peer = Path.Combine(Run, "COM1.peer");
             for (int i = 0; i < 600 && !File.Exists(peer); i++)
@@ -162,6 +165,26 @@ namespace Firmware.Tests
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             return port;
+        }
+
+        /// <summary>A loopback address where nothing listens on the TBS devices' port 8200.</summary>
+        public static string FreeAddr()
+        {
+            Random r = new Random();
+            while (true)
+            {
+                IPAddress a = new IPAddress(new byte[] { 127, (byte)r.Next(1, 255), (byte)r.Next(256), (byte)r.Next(1, 255) });
+                try
+                {
+                    TcpListener l = new TcpListener(a, 8200);
+                    l.Start();
+                    l.Stop();
+                    return a.ToString();
+                }
+                catch (SocketException)
+                {
+                }
+            }
         }
 
         static string FindTop()
