@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace Firmware.Tests
@@ -88,6 +89,15 @@ namespace Firmware.Tests
             return events;
         }
 
+        /// <summary>Uploads events until there are as many codes as expected (an event may be stored after the diagnostic is sent), and compares them.</summary>
+        void ExpectEvents(string codes)
+        {
+            List<byte[]> events = Events();
+            for (Stopwatch w = Stopwatch.StartNew(); events.Count < codes.Split(' ').Length && w.Elapsed.TotalSeconds < 10; Thread.Sleep(100))
+                events.AddRange(Events());
+            Assert.Equal(codes, Codes(events));
+        }
+
         /// <summary>Event codes; after a slash the deny cause or first-access action, or the new state, mode, level or link status.</summary>
         static string Codes(IEnumerable<byte[]> events)
         {
@@ -165,7 +175,7 @@ namespace Firmware.Tests
                 Assert.Equal("Denied - ANTI-PASSBACK", Card(node, 0, 0, "12302008"));
                 Assert.Equal("Access Authorized", Card(node, 0, 1, "12302008"));
             }
-            Assert.Equal("102 101/1 101/7 101/1 101/6 101/2 101/3 100 100 101/3 100 101/8 100", Codes(Events()));
+            ExpectEvents("102 101/1 101/7 101/1 101/6 101/2 101/3 100 100 101/3 100 101/8 100");
         }
 
         [Fact]
@@ -190,7 +200,7 @@ namespace Firmware.Tests
                 }
                 Card(node, 0, 1, "12303001", false);
                 Assert.Equal("Denied - PIN BLOCKED", Keys(node, 0, 1, "4321"));
-                Assert.Equal("100 114 100 100 113 101/4 101/4 101/9", Codes(Events()));
+                ExpectEvents("100 114 100 100 113 101/4 101/4 101/9");
 
                 Send(Gateway.Gate(0, 1, idMode: 5));
                 Events();
@@ -202,7 +212,7 @@ namespace Firmware.Tests
                 Assert.Equal("Denied - NOT IN TABLE", Card(node, 0, 1, "12309999"));
                 Assert.Equal("Denied - BADGE VALIDATION", Card(node, 0, 0, "12303003"));
             }
-            Assert.Equal("101/1 100 100 101/1 101/5 101/5", Codes(Events()));
+            ExpectEvents("101/1 100 100 101/1 101/5 101/5");
         }
 
         [Fact]
@@ -216,7 +226,7 @@ namespace Firmware.Tests
                 Await(node, 166, On);
                 Await(node, 166, Off);
             }
-            Assert.Equal("115", Codes(Events()));
+            ExpectEvents("115");
         }
 
         [Fact]
@@ -236,7 +246,7 @@ namespace Firmware.Tests
             Send(Gateway.Gate(0, 3));
             Assert.Equal(Gateway.Ok(0x14, 1), gtw.Send(0x14, 0));
             Assert.Equal(Gateway.Ok(0x14, 4), gtw.Send(0x14, 8));
-            Assert.Equal("110 110 107/3", Codes(Events()));
+            ExpectEvents("110 110 107/3");
         }
 
         [Fact]
@@ -254,13 +264,13 @@ namespace Firmware.Tests
                 Await(node, 175, On);
                 node.WriteNV(51, On);
                 Await(node, 167, Off);
-                Assert.Equal("116 100 106", Codes(Events()));
+                ExpectEvents("116 100 106");
 
                 node.WriteNV(51, Off);
                 Await(node, 207, On);
                 node.WriteNV(51, On);
                 Await(node, 207, Off);
-                Assert.Equal("116 105 106", Codes(Events()));
+                ExpectEvents("116 105 106");
 
                 // Open past 2 s: the left-open output blinks for 2 s, then the alarm holds it on
                 Card(node, 1, 0, "12305001");
@@ -271,13 +281,13 @@ namespace Firmware.Tests
                 System.Threading.Thread.Sleep(1000);
                 node.WriteNV(51, On);
                 Await(node, 199, Off);
-                Assert.Equal("116 100 104 106", Codes(Events()));
+                ExpectEvents("116 100 104 106");
 
                 // A grant with no opening within 3 s: no-transit alarm for its duration (1 s)
                 Card(node, 1, 0, "12305001");
                 Await(node, 215, On);
                 Await(node, 215, Off);
-                Assert.Equal("103", Codes(Events()));
+                ExpectEvents("103");
             }
         }
 
@@ -292,7 +302,7 @@ namespace Firmware.Tests
                 Await(node, 223, On);
                 node.WriteNV(67, Off);
                 Await(node, 223, Off);
-                Assert.Equal("112", Codes(Events()));
+                ExpectEvents("112");
 
                 // Gate 3 watches its reader 1: 2 s without a frame from it is a loss of communication
                 Send(Gateway.Gate(3, 1));
@@ -324,7 +334,7 @@ namespace Firmware.Tests
                 Assert.Equal(1, node.QueryNV(150)[1]);
                 Assert.Equal("Access Authorized", Card(node, 0, 0, "12301001"));
                 Assert.Equal(0, node.QueryNV(150)[1]);
-                Assert.Equal("123/1 107/2 123/0 107/1", Codes(Events()));
+                ExpectEvents("123/1 107/2 123/0 107/1");
 
                 Mode(node, 1);
                 Events();
@@ -341,7 +351,7 @@ namespace Firmware.Tests
                 node.WriteNV(114, 255);
                 Assert.Equal("Access Authorized", Card(node, 0, 0, "12301001"));
             }
-            Assert.Equal("107/3 107/1 108/0 108/2 100 109/9 101/7 109/0 100", Codes(Events()));
+            ExpectEvents("107/3 107/1 108/0 108/2 100 109/9 101/7 109/0 100");
         }
 
         [Fact]

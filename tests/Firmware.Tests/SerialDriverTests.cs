@@ -172,7 +172,8 @@ namespace Firmware.Tests
         public void AperioLockSilentFor30SecondsRaisesTheCommunicationAlarm()
         {
             Assert.Contains("Communication     : Error", Until(() => Device("a", 2), "Error", 60));
-            Assert.Matches(@"Sender: Gate\[2\] *Code: APERIOCommStatus *Data: Error ", Events());
+            string error = @"Sender: Gate\[2\] *Code: APERIOCommStatus *Data: Error ";
+            Assert.Matches(error, Until(Events, error, 10));
             board.Device("COM2", "silent 3 off");
             string ok = @"Sender: Gate\[2\] *Code: APERIOCommStatus *Data: OK ";
             Assert.Matches(ok, Until(Events, ok, 10));
@@ -209,7 +210,8 @@ namespace Firmware.Tests
         public void OsdpReaderSilentFor10SecondsRaisesTheCommunicationAlarm()
         {
             Assert.Contains("Communication     : Error", Until(() => Device("b", 2), "Error", 30));
-            Assert.Matches(@"Sender: Gate\[4\] *Code: OSDPCommStatus *Data: Error ", Events());
+            string error = @"Sender: Gate\[4\] *Code: OSDPCommStatus *Data: Error ";
+            Assert.Matches(error, Until(Events, error, 10));
             board.Device("COM3", "silent 2 off");
             string ok = @"Sender: Gate\[4\] *Code: OSDPCommStatus *Data: OK ";
             Assert.Matches(ok, Until(Events, ok, 10));
