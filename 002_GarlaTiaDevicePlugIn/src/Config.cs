@@ -169,8 +169,7 @@ namespace GarlaTia.DevicePlugIn
             // xmlConfigFiles[0] and step to the next list entry, so sysConfig, added last, is
             // transferred last even though its index is the lowest.
             lonConfig = new LonConfig(LON_CONFIG_INDEX);
-            // Initialize appends without clearing the list, so a second call would hold each kind
-            // of file twice.
+            xmlConfigFiles.Clear();
             xmlConfigFiles.Add(lonConfig);
 
             com1Driver = new COMDriver(COM1_DRIVER_INDEX, COMDriver.ComPort.COM1);

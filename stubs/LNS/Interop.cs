@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using System.Xml.Linq;
 using Microsoft.Win32;
 
@@ -239,7 +240,7 @@ namespace Echelon.LNS.Interop
 
         public ILcaComponentApps ComponentApps { get { return new LcaComponentApps(Network, Element); } }
 
-        internal IEnumerable<LcaAppDevice> AppDevices
+        public IEnumerable<LcaAppDevice> AppDevices
         {
             get { return Element.Elements("AppDevice").Select(e => new LcaAppDevice(this, e)); }
         }
@@ -436,7 +437,7 @@ namespace Echelon.LNS.Interop
             this.element = element;
         }
 
-        internal string ProgramId { get { return (string)element.Attribute("ProgramId"); } }
+        public string ProgramId { get { return (string)element.Attribute("ProgramId"); } }
 
         public string Name { get { return (string)element.Attribute("Name"); } }
 
@@ -679,32 +680,47 @@ namespace Echelon.LNS.Interop
     /// <summary>
     /// Writing the output data point sends an explicit message with the point's code; the device's
     /// messages with that code come back through the server's OnMsgMonitorPointUpdateEvent, raised
-    /// on the thread that made the point.
+    /// on the thread that made the point when that thread runs a window loop (through a control of
+    /// its own: Mono's synchronization context posts to the first window thread of the process).
     /// </summary>
     public class LcaMsgMonitorPoint
     {
         internal readonly int MsgCode;
         private readonly LcaObjectServerClass server;
-        private readonly SynchronizationContext context = SynchronizationContext.Current;
+        private readonly Control owner;
 
         internal LcaMsgMonitorPoint(LcaObjectServerClass server, int msgCode)
         {
             this.server = server;
             MsgCode = msgCode;
             OutputDataPoint = new LcaDataPoint(null, null, data => LonNet.SendMessage(msgCode, data)) { AutoWrite = true };
+            if (SynchronizationContext.Current is WindowsFormsSynchronizationContext)
+            {
+                owner = new Control();
+                owner.CreateControl();
+            }
             lock (LonNet.MonitorPoints)
                 LonNet.MonitorPoints.Add(this);
         }
 
         public LcaDataPoint OutputDataPoint { get; private set; }
 
+        /// <summary>
+        /// A point whose window has gone gets nothing.
+        /// </summary>
         internal void Receive(byte[] data)
         {
-            SendOrPostCallback raise = state => server.RaiseMsgMonitorPointUpdate(this, new LcaDataPoint(data, null, null));
-            if (context != null)
-                context.Post(raise, null);
-            else
-                raise(null);
+            Action raise = () => server.RaiseMsgMonitorPointUpdate(this, new LcaDataPoint(data, null, null));
+            try
+            {
+                if (owner != null)
+                    owner.BeginInvoke(raise);
+                else
+                    raise();
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
     }
 }

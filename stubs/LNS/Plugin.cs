@@ -83,11 +83,20 @@ namespace Echelon.LNS.Plugin
         public EnumClassIds ComponentClassId { get; private set; }
     }
 
+    /// <summary>
+    /// A command the host sends for the object (device or LonMark object) it is given on.
+    /// </summary>
     public class PluginAction
     {
-        public EnumCommandIds CommandId { get; internal set; }
+        public PluginAction(EnumCommandIds commandId, object lcaObject)
+        {
+            CommandId = commandId;
+            LcaObject = lcaObject;
+        }
 
-        public object LcaObject { get; internal set; }
+        public EnumCommandIds CommandId { get; private set; }
+
+        public object LcaObject { get; private set; }
     }
 
     /// <summary>
@@ -117,13 +126,31 @@ namespace Echelon.LNS.Plugin
     {
         private PluginFormBase form;
 
-        public LcaClass Lca { get; private set; }
+        public LcaClass Lca { get; private set; } = new LcaClass();
 
         public IList<PluginAction> Actions { get; } = new List<PluginAction>();
 
         public abstract PluginCommand[] PluginCommands { get; }
 
         public virtual string NetworkInterfaceName { get; set; }
+
+        /// <summary>
+        /// The host names the network it works on; the plug-in gets it and its first system, both
+        /// still closed, in Lca.
+        /// </summary>
+        public string NetworkName
+        {
+            get { return Lca.Network == null ? null : Lca.Network.Name; }
+            set
+            {
+                for (int i = 1; i <= Lca.Networks.Count; i++)
+                {
+                    if (Lca.Networks[i].Name == value)
+                        Lca.Network = (LcaNetwork)Lca.Networks[i];
+                }
+                Lca.System = (LcaSystem)Lca.Network.Systems[1];
+            }
+        }
 
         public PluginFormBase PluginForm
         {

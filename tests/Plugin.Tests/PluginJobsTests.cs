@@ -16,6 +16,25 @@ using Xunit;
 namespace Plugin.Tests
 {
     /// <summary>
+    /// A registry of the tests' own, where the LNS stand-in enters its LonWorks folder; made once,
+    /// before the first test uses it.
+    /// </summary>
+    public static class TestRegistry
+    {
+        static TestRegistry()
+        {
+            string registry = Path.Combine(Path.GetTempPath(), "plugin-tests-registry");
+            if (Directory.Exists(registry))
+                Directory.Delete(registry, true);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
+        }
+
+        public static void Use()
+        {
+        }
+    }
+
+    /// <summary>
     /// The plug-in's registration and launch jobs, run as the program runs them, against networks of
     /// the LNS stand-in in a folder of each test's own.
     /// </summary>
@@ -26,17 +45,9 @@ namespace Plugin.Tests
 
         private readonly string data = Path.Combine(Path.GetTempPath(), "lns-" + Guid.NewGuid().ToString("N"));
 
-        static PluginJobsTests()
-        {
-            // A registry of the tests' own, where the stand-in enters its LonWorks folder.
-            string registry = Path.Combine(Path.GetTempPath(), "plugin-tests-registry");
-            if (Directory.Exists(registry))
-                Directory.Delete(registry, true);
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
-        }
-
         public PluginJobsTests()
         {
+            TestRegistry.Use();
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             // No co-processor listens there: the device is off the network.
