@@ -486,7 +486,7 @@ namespace ZallaNex
 
                 node = nodeRoot.SelectSingleNode("HTTPPort");
                 if (node != null)
-                    httpPort = Convert.ToInt32(node.InnerText);
+                    SetHTTPPort(Convert.ToInt32(node.InnerText));
                 
                 node = nodeRoot.SelectSingleNode("HTTPPwd");
                 if (node != null)

@@ -170,8 +170,8 @@ namespace Echelon.LNS.Interop
     }
 
     /// <summary>
-    /// A network is its file: its name is the file's, its data is read when it is opened and written
-    /// at every change.
+    /// A network is its file: its name is the file's, its data is read at its first use (at the latest
+    /// when it is opened) and written at every change.
     /// </summary>
     public class LcaNetwork : ILcaNetwork
     {
@@ -197,7 +197,8 @@ namespace Echelon.LNS.Interop
 
         public void Open()
         {
-            doc = XDocument.Load(file);
+            if (doc == null)
+                doc = XDocument.Load(file);
             IsOpen = true;
         }
 

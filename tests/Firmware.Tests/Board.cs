@@ -126,6 +126,13 @@ namespace Firmware.Tests
             }
         }
 
+        /// <summary>Forgets what the console printed so far: the next Expect reads what follows.</summary>
+        public void Skip()
+        {
+            lock (output)
+                seen = output.Length;
+        }
+
         /// <summary>True when the start command has ended within the time.</summary>
         public bool WaitForExit(int seconds)
         {

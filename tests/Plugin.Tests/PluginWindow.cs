@@ -21,16 +21,12 @@ namespace Plugin.Tests
     /// </summary>
     public class PluginBoard : Board, IDisposable
     {
-        public readonly int FtpPort;
+        public readonly int FtpPort = FreePort();
         public readonly string Data = Path.Combine(Path.GetTempPath(), "lns-" + Guid.NewGuid().ToString("N"));
         readonly string registered;
 
         public PluginBoard() : base(false)
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            FtpPort = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
             Environment.SetEnvironmentVariable("GARLATIA_FTP_PORT", FtpPort.ToString());
             Start();
             Expect("cmd> ", 120);
@@ -55,6 +51,15 @@ namespace Plugin.Tests
                     Thread.Sleep(200);
                 }
             }
+        }
+
+        public static int FreePort()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
         }
 
         string Network { get { return Path.Combine(Data, "Site.xml"); } }
@@ -88,6 +93,7 @@ namespace Plugin.Tests
     {
         public MainForm Main;
         readonly Thread ui;
+        Control invoker;
 
         public PluginWindow(string lonMarkObject = null)
         {
@@ -105,6 +111,8 @@ namespace Plugin.Tests
                     plugin.Actions.Add(new PluginAction(EnumCommandIds.ePluginCommand1, target));
                     plugin.ActivatePlugin();
                     Main = (MainForm)plugin.PluginForm;
+                    invoker = new Control();
+                    invoker.CreateControl();
                     made.Set();
                     Application.Run(Main);
                 });
@@ -123,9 +131,9 @@ namespace Plugin.Tests
 
         public object Do(Func<object> action)
         {
-            IAsyncResult done = Main.BeginInvoke(action);
+            IAsyncResult done = invoker.BeginInvoke(action);
             Assert.True(done.AsyncWaitHandle.WaitOne(60000), "The window does not answer");
-            return Main.EndInvoke(done);
+            return invoker.EndInvoke(done);
         }
 
         /// <summary>Runs a method of the window (a command's handler, for one) without waiting for it,
@@ -133,7 +141,7 @@ namespace Plugin.Tests
         public void Call(string method, params object[] args)
         {
             MethodInfo m = typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic);
-            Main.BeginInvoke(new Action(() => m.Invoke(Main, args.Length == 0 ? new object[] { null, null } : args)));
+            invoker.BeginInvoke(new Action(() => m.Invoke(Main, args.Length < m.GetParameters().Length ? new object[] { null, null } : args)));
         }
 
         /// <summary>The status bar's text of an item (tsDeviceState, tsAction, ...).</summary>
@@ -146,7 +154,7 @@ namespace Plugin.Tests
         public T Dialog<T>(int seconds = 30) where T : Form
         {
             T form = null;
-            Until(() => (form = (T)Do(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible))) != null, seconds);
+            Until(() => (form = (T)Do(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && !f.InvokeRequired))) != null, seconds);
             return form;
         }
 
@@ -154,7 +162,7 @@ namespace Plugin.Tests
         public string Answer(string button, int seconds = 30)
         {
             Form box = null;
-            Until(() => (box = (Form)Do(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm"))) != null, seconds);
+            Until(() => (box = (Form)Do(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && !f.InvokeRequired && f.GetType().Name == "MessageBoxForm"))) != null, seconds);
             return (string)Do(() =>
             {
                 string text = (string)Field(box, "msgbox_text");
@@ -168,10 +176,10 @@ namespace Plugin.Tests
         /// <summary>Picks a file in the open or save dialog of the window and confirms it.</summary>
         public void Pick(FileDialog dialog, string file)
         {
-            Until(() => (bool)Do(() => Application.OpenForms.Cast<Form>().Any(f => f.Visible && f.GetType().Name == "DialogForm")));
+            Until(() => (bool)Do(() => Application.OpenForms.Cast<Form>().Any(f => f.Visible && !f.InvokeRequired && f.GetType().Name == "DialogForm")));
             Do(() =>
             {
-                Form form = Application.OpenForms.Cast<Form>().First(f => f.Visible && f.GetType().Name == "DialogForm");
+                Form form = Application.OpenForms.Cast<Form>().First(f => f.Visible && !f.InvokeRequired && f.GetType().Name == "DialogForm");
                 ((ComboBox)Field(dialog, "fileNameComboBox")).Text = file;
                 form.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
                 return null;
@@ -193,9 +201,9 @@ namespace Plugin.Tests
         public void Dispose()
         {
             for (int i = 0; i < 30 && !ui.Join(1000); i++)
-                Main.BeginInvoke(new Action(() =>
+                invoker.BeginInvoke(new Action(() =>
                 {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != Main && f.Modal).ToArray())
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != Main && f.Modal && !f.InvokeRequired).ToArray())
                         f.Close();
                     typeof(MainForm).GetField("m_StandAlone", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Main, true);
                     Main.Close();

@@ -83,11 +83,10 @@ namespace GarlaTia.DevicePlugIn.Forms
 
         private void cbDriverType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // The configured type is read through Utility.GetComboBoxFunction, but the tab is
-            // picked from the raw SelectedIndex. The combo items must stay in DriverType order for
-            // the two to agree.
+            // The configured type and the tab are both the raw SelectedIndex, so the combo items
+            // must stay in DriverType order.
             if (!m_Init)
-                comDriver.Type = (COMDriver.DriverType)Utility.GetComboBoxFunction(cbDriverType);
+                comDriver.Type = (COMDriver.DriverType)Utility.GetComboBox(cbDriverType);
 
             switch ((COMDriver.DriverType)cbDriverType.SelectedIndex)
             {
