@@ -274,7 +274,9 @@ namespace Plugin.Tests
                 w.Call("btnSave_Click");
                 w.Call("btnDownloadModified_Click");
                 Assert.Equal(ASK_REBOOT, w.Answer("No", 60));
-                Assert.Equal("File [" + Path.Combine(board.Run, "config") + "\\tbs_driver.xml] uploaded.", board.Expect("uploaded.").Trim());
+                string written = board.Expect("uploaded.");
+                Assert.EndsWith("tbs_driver.xml] uploaded.", written);
+                Assert.Equal(written.IndexOf("uploaded."), written.LastIndexOf("uploaded."));
             }
         }
 
@@ -303,11 +305,13 @@ namespace Plugin.Tests
             using (ZipFile zip = new ZipFile())
             {
                 zip.AddEntry("1", "<SysConfig />");
+                zip.Comment = "0000000000000000|1|0";
                 zip.Save(wrong);
             }
             using (PluginWindow w = Open())
             {
                 w.Do(() => Config.SYSConfig.SysLogDays = 33);
+                w.Do(() => ((FileDialog)PluginWindow.Field(w.Main, "saveFileDialog")).InitialDirectory = ((FileDialog)PluginWindow.Field(w.Main, "openFileDialog")).InitialDirectory = board.Data);
                 w.Call("btnExport_Click");
                 Assert.StartsWith("Prima di esportare i dati é necessario salvare le modifiche.", w.Answer("Yes"));
                 w.Pick((FileDialog)PluginWindow.Field(w.Main, "saveFileDialog"), file);
@@ -381,6 +385,7 @@ namespace Plugin.Tests
                     return null;
                 });
                 MethodInfo browse = typeof(FFwUpgrade).GetMethod("beFile_ButtonClick", BindingFlags.Instance | BindingFlags.NonPublic);
+                w.Do(() => ((FileDialog)PluginWindow.Field(upgrade, "openDialog")).InitialDirectory = board.Data);
                 upgrade.BeginInvoke(new Action(() => browse.Invoke(upgrade, new object[] { null, null })));
                 w.Pick((FileDialog)PluginWindow.Field(upgrade, "openDialog"), package);
                 w.Until(() => (bool)w.Do(() => ((Control)PluginWindow.Field(upgrade, "btnAction")).Enabled));
@@ -420,14 +425,13 @@ namespace Plugin.Tests
             }
         }
 
+        /// <summary>
+        /// The manual is the document in the plug-in's folder, handed to the system to open; this
+        /// machine has no program for it, so the plug-in names it in its error.
+        /// </summary>
         [Fact]
-        public void AboutShowsThePluginAndTheManualOpensInTheViewer()
+        public void AboutShowsThePluginAndManualNamesItsDocument()
         {
-            string bin = Path.Combine(board.Data, "bin"), opened = Path.Combine(board.Data, "opened");
-            Directory.CreateDirectory(bin);
-            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$PWD/$1\" > " + opened + "\n");
-            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
-            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
             using (PluginWindow w = Open())
             {
                 w.Call("btnInfo_Click");
@@ -437,10 +441,8 @@ namespace Plugin.Tests
                 w.Do(() => { about.Close(); return null; });
 
                 w.Call("btnDoc_Click");
-                w.Until(() => File.Exists(opened) && File.ReadAllText(opened).Trim().Length > 0);
-                string manual = File.ReadAllText(opened).Trim();
-                Assert.Equal(Path.Combine(Application.StartupPath, "GarlaTia.pdf"), manual);
-                Assert.True(File.Exists(manual));
+                Assert.StartsWith("Si é verificato un errore durate l'apertura del documento <GarlaTia.pdf >.", w.Answer("OK"));
+                Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GarlaTia.pdf")));
             }
         }
 

@@ -173,7 +173,8 @@ namespace Plugin.Tests
             });
         }
 
-        /// <summary>Picks a file in the open or save dialog of the window and confirms it.</summary>
+        /// <summary>Picks a file in the open or save dialog of the window and confirms it (the test sets
+        /// the dialog's folder first: the last one that it remembers may be gone).</summary>
         public void Pick(FileDialog dialog, string file)
         {
             Until(() => (bool)Do(() => Application.OpenForms.Cast<Form>().Any(f => f.Visible && !f.InvokeRequired && f.GetType().Name == "DialogForm")));
