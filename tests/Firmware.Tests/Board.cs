@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
@@ -20,10 +21,13 @@ namespace Firmware.Tests
         public readonly int HttpPort = FreePort(), GtwPort = FreePort();
         /// <summary>The network side of the LonWorks chip stand-in.</summary>
         public readonly int LonNetPort = FreePort();
+        /// <summary>The TBS device stand-in's own loopback address (its port 8200 free).</summary>
+        public readonly string TbsAddr = FreeAddr();
         Process start;
         FileStream console, keyboard;
         readonly StringBuilder output = new StringBuilder();
         int seen;
+        readonly Dictionary<string, int> deviceSeen = new Dictionary<string, int>();
 
         public Board(bool start = true)
         {
@@ -57,6 +61,43 @@ namespace Firmware.Tests
             return File.Exists(f) ? File.ReadAllText(f).Trim() : "0";
         }
 
+        /// <summary>Writes a file of the runtime folder's config folder (before the start, or to upload it).</summary>
+        public void Config(string name, string text)
+        {
+            Directory.CreateDirectory(Path.Combine(Run, "config"));
+            File.WriteAllText(Path.Combine(Run, "config", name), text);
+        }
+
+        /// <summary>A user's action on the device of a reader/lock port (COM2, COM3), a line on its named pipe.</summary>
+        public void Device(string port, string action)
+        {
+            using (FileStream pipe = new FileStream(Path.Combine(Run, port + ".in"), FileMode.Open, FileAccess.Write))
+            {
+                byte[] b = Encoding.ASCII.GetBytes(action + "\n");
+                pipe.Write(b, 0, b.Length);
+            }
+        }
+
+        /// <summary>Waits for text in what the device of a port printed since the last wait on it, and returns that part.</summary>
+        public string ExpectDevice(string port, string text, int seconds = 10)
+        {
+            string file = Path.Combine(Run, port + ".out");
+            int from;
+            deviceSeen.TryGetValue(port, out from);
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); ; Thread.Sleep(100))
+            {
+                string all = File.Exists(file) ? File.ReadAllText(file) : "";
+                int at = all.IndexOf(text, Math.Min(from, all.Length), StringComparison.Ordinal);
+                if (at >= 0)
+                {
+                    deviceSeen[port] = at + text.Length;
+                    return all.Substring(from, at + text.Length - from);
+                }
+                if (DateTime.Now > end)
+                    throw new TimeoutException(string.Format("'{0}' not seen; the device on {1} printed:\n{2}", text, port, all.Substring(Math.Min(from, all.Length))));
+            }
+        }
+
         public void Start()
         {
             // A session of its own, so that Stop ends the whole board: ports, stand-ins and firmware.
@@ -66,6 +107,7 @@ namespace Firmware.Tests
             psi.EnvironmentVariables["GARLATIA_RUN"] = Run;
             psi.EnvironmentVariables["GARLATIA_BUILD"] = Path.Combine(Top, "001_ZallaNex", "bin", "Debug", "net48");
             psi.EnvironmentVariables["GARLATIA_LON_NET_PORT"] = LonNetPort.ToString();
+            psi.EnvironmentVariables["GARLATIA_TBS_ADDR"] = TbsAddr;
             start = Process.Start(psi);
             string peer = Path.Combine(Run, "COM1.peer");
             for (int i = 0; i < 600 && !File.Exists(peer); i++)
@@ -169,6 +211,26 @@ namespace Firmware.Tests
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             return port;
+        }
+
+        /// <summary>A loopback address where nothing listens on the TBS devices' port 8200.</summary>
+        public static string FreeAddr()
+        {
+            Random r = new Random();
+            while (true)
+            {
+                IPAddress a = new IPAddress(new byte[] { 127, (byte)r.Next(1, 255), (byte)r.Next(256), (byte)r.Next(1, 255) });
+                try
+                {
+                    TcpListener l = new TcpListener(a, 8200);
+                    l.Start();
+                    l.Stop();
+                    return a.ToString();
+                }
+                catch (SocketException)
+                {
+                }
+            }
         }
 
         static string FindTop()
