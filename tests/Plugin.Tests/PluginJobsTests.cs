@@ -16,17 +16,18 @@ using Xunit;
 namespace Plugin.Tests
 {
     /// <summary>
-    /// A registry of the tests' own, where the LNS stand-in enters its LonWorks folder; made once,
-    /// before the first test uses it.
+    /// A registry of the tests' own, where the LNS stand-in enters its LonWorks folder, and the
+    /// windows' settings; made once, before the first test uses it.
     /// </summary>
     public static class TestRegistry
     {
         static TestRegistry()
         {
-            string registry = Path.Combine(Path.GetTempPath(), "plugin-tests-registry");
-            if (Directory.Exists(registry))
-                Directory.Delete(registry, true);
+            string registry = Path.Combine(Path.GetTempPath(), "plugin-tests-registry-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
+            // Mono's X input method is not safe while two threads run window loops (the launch job's and
+            // the windows' own thread): the tests type no text through it.
+            Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
         }
 
         public static void Use()

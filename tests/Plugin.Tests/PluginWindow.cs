@@ -86,20 +86,37 @@ namespace Plugin.Tests
 
     /// <summary>
     /// The plug-in as the network tool opens it on the board's device: the plug-in object, the
-    /// command for the device or one of its LonMark objects, and the window, whose loop runs on a
-    /// thread of its own. The test acts on the window with Do and Call and answers its dialogs.
+    /// command for the device or one of its LonMark objects, and the window, shown on the one thread
+    /// that runs the windows' loop for the whole test run, as the tool's window thread does. The test
+    /// acts on the window with Do and Call and answers its dialogs.
     /// </summary>
     public class PluginWindow : IDisposable
     {
         public MainForm Main;
-        readonly Thread ui;
-        Control invoker;
+        static Control invoker;
+
+        static PluginWindow()
+        {
+            using (ManualResetEvent made = new ManualResetEvent(false))
+            {
+                Thread ui = new Thread(() =>
+                {
+                    invoker = new Control();
+                    invoker.CreateControl();
+                    made.Set();
+                    Application.Run();
+                }) { IsBackground = true };
+                ui.SetApartmentState(ApartmentState.STA);
+                ui.Start();
+                made.WaitOne();
+            }
+        }
 
         public PluginWindow(string lonMarkObject = null)
         {
             using (ManualResetEvent made = new ManualResetEvent(false))
             {
-                ui = new Thread(() =>
+                invoker.BeginInvoke(new Action(() =>
                 {
                     PluginObject plugin = new PluginObject();
                     plugin.NetworkName = "Site";
@@ -111,13 +128,9 @@ namespace Plugin.Tests
                     plugin.Actions.Add(new PluginAction(EnumCommandIds.ePluginCommand1, target));
                     plugin.ActivatePlugin();
                     Main = (MainForm)plugin.PluginForm;
-                    invoker = new Control();
-                    invoker.CreateControl();
                     made.Set();
-                    Application.Run(Main);
-                });
-                ui.SetApartmentState(ApartmentState.STA);
-                ui.Start();
+                    Main.Show();
+                }));
                 made.WaitOne();
             }
         }
@@ -197,18 +210,17 @@ namespace Plugin.Tests
             }
         }
 
-        /// <summary>Closes the window. It ends the process it runs in unless it runs stand-alone: as
-        /// the test's process goes on, it is taken as stand-alone first.</summary>
+        /// <summary>Closes the window and its dialogs. It ends the process it runs in unless it runs
+        /// stand-alone: as the test's process goes on, it is taken as stand-alone first.</summary>
         public void Dispose()
         {
-            for (int i = 0; i < 30 && !ui.Join(1000); i++)
+            for (int i = 0; i < 30 && !(bool)Do(() => Main.IsDisposed); i++, Thread.Sleep(1000))
                 invoker.BeginInvoke(new Action(() =>
                 {
                     foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != Main && f.Modal && !f.InvokeRequired).ToArray())
                         f.Close();
                     typeof(MainForm).GetField("m_StandAlone", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Main, true);
                     Main.Close();
-                    Application.ExitThread();
                 }));
         }
 
