@@ -130,6 +130,8 @@ namespace Plugin.Tests
                 Edit(w, "m_FSysConfig", "rowFTPPwd", "ftp-77");
                 Edit(w, "m_FSysConfig", "rowLogDays", 77);
                 Assert.Contains("sys_config.xml] uploaded.", Write(w, false));
+                // The firmware loads the file once it has written it
+                w.Until(() => board.Registry("software/omnibus").Contains(">" + port + "<"), 10);
             }
             Assert.Equal("admin:ftp-77\n", File.ReadAllText(Path.Combine(board.Run, "ftp.user")));
             Assert.Matches("name=\"HTTPPort\"\\s+type=\"int\">" + port + "<", board.Registry("software/omnibus"));
@@ -281,19 +283,18 @@ namespace Plugin.Tests
         }
 
         [Fact]
-        public void ReadFromTheDeviceTakesItsFilesAndSkipsAMissingOne()
+        public void ReadFromTheDeviceTakesItsFilesAndSetsAnInvalidOneToDefaults()
         {
             string config = Path.Combine(board.Run, "config");
             Directory.CreateDirectory(config);
             File.WriteAllText(Path.Combine(config, "tbs_driver.xml"), "<TBSDriver><Enable>1</Enable><Clients><Client Addr=\"127.0.0.8\"><Name>Turnstile</Name></Client></Clients></TBSDriver>");
-            File.Delete(Path.Combine(config, "com2_driver.xml"));
+            File.WriteAllText(Path.Combine(config, "com2_driver.xml"), "");
             using (PluginWindow w = Open())
             {
                 w.Call("btnUpload_Click");
-                Assert.Contains("[ com2_driver.xml ] : File non trovato o non valido.", w.Answer("OK", 60));
+                Assert.Contains("[ com2_driver.xml ] : Formato non valido -> impostato valori di default.", w.Answer("OK", 60));
                 Assert.Equal("Turnstile", w.Do(() => Config.TBSDriverConfig.Clients[0].Name));
                 Assert.Equal(board.GtwPort, w.Do(() => Config.SYSConfig.OmniGTWPort));
-                Assert.False(File.Exists(Path.Combine(config, "com2_driver.xml")));
                 Assert.Equal(" OK - ONLINE ", w.Status("tsDeviceState"));
             }
         }

@@ -93,10 +93,11 @@ namespace Plugin.Tests
     public class PluginWindow : IDisposable
     {
         public MainForm Main;
-        static Control invoker;
+        static readonly Control invoker = WindowThread();
 
-        static PluginWindow()
+        static Control WindowThread()
         {
+            Control invoker = null;
             using (ManualResetEvent made = new ManualResetEvent(false))
             {
                 Thread ui = new Thread(() =>
@@ -110,6 +111,7 @@ namespace Plugin.Tests
                 ui.Start();
                 made.WaitOne();
             }
+            return invoker;
         }
 
         public PluginWindow(string lonMarkObject = null)

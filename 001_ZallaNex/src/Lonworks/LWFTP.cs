@@ -566,7 +566,7 @@ namespace ZallaNex.Lonworks
                 return false;
             }
 
-            if (cmd == FtpCommand.FtpPut && System.IO.File.Exists(LWFTPFileDir[file_id].FilePath) == false) // create the file if not existing
+            if (System.IO.File.Exists(LWFTPFileDir[file_id].FilePath) == false) // create the file if not existing
             {
                 if (System.IO.Directory.Exists(FileSystem.ConfigPath) == false)
                     System.IO.Directory.CreateDirectory(FileSystem.ConfigPath);
