@@ -204,7 +204,7 @@ namespace Firmware.Tests
             try { Directory.Delete(Run, true); } catch { }
         }
 
-        static int FreePort()
+        public static int FreePort()
         {
             TcpListener l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();

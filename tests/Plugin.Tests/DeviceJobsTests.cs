@@ -121,7 +121,7 @@ namespace Plugin.Tests
         [Fact]
         public void SystemSettingsReachTheFirmware()
         {
-            int port = PluginBoard.FreePort();
+            int port = Firmware.Tests.Board.FreePort();
             using (PluginWindow w = Open())
             {
                 w.Call("ShowSysConfigForm");

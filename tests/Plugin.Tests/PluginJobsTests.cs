@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
 using Echelon.LNS.Interop;
@@ -49,11 +47,8 @@ namespace Plugin.Tests
         public PluginJobsTests()
         {
             TestRegistry.Use();
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
             // No co-processor listens there: the device is off the network.
-            Environment.SetEnvironmentVariable("LNS_NET_PORT", ((IPEndPoint)free.LocalEndpoint).Port.ToString());
-            free.Stop();
+            Environment.SetEnvironmentVariable("LNS_NET_PORT", Firmware.Tests.Board.FreePort().ToString());
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("LNS_DATA", data);
         }

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -51,15 +49,6 @@ namespace Plugin.Tests
                     Thread.Sleep(200);
                 }
             }
-        }
-
-        public static int FreePort()
-        {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            return port;
         }
 
         string Network { get { return Path.Combine(Data, "Site.xml"); } }
