@@ -105,7 +105,7 @@ namespace DevExpress.XtraEditors.Repository
         internal override object GetValue(Control editor)
         {
             var combo = (ComboBox)editor;
-            return combo.SelectedIndex >= 0 ? combo.SelectedItem : combo.Text;
+            return combo.SelectedIndex >= 0 && combo.Text == Convert.ToString(combo.SelectedItem) ? combo.SelectedItem : combo.Text;
         }
 
         internal override void SetValue(Control editor, object value)
@@ -139,7 +139,7 @@ namespace DevExpress.XtraEditors.Repository
             return editor;
         }
 
-        internal override object GetValue(Control editor) { return ((SpinEdit)editor).Value; }
+        internal override object GetValue(Control editor) { return ((SpinEdit)editor).TypedValue(); }
         internal override void SetValue(Control editor, object value) { ((SpinEdit)editor).EditValue = value; }
     }
 

@@ -161,6 +161,8 @@ namespace DevExpress.XtraBars
         {
             base.Update(link);
             var bar = (ToolStripProgressBar)link.Tsi;
+            // Mono leaves the control of a hidden host shown where it was, over the items beside it.
+            bar.Control.Visible = bar.Available;
             bar.Width = EditWidth;
             bar.Maximum = (Edit as RepositoryItemProgressBar)?.Maximum ?? 100;
             bar.Value = Math.Max(bar.Minimum, Math.Min(bar.Maximum, Convert.ToInt32(editValue ?? 0)));

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using DevExpress.Data;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Mask;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraEditors.TableLayout;
 
@@ -115,8 +116,13 @@ namespace DevExpress.XtraEditors
         void ISupportInitialize.EndInit() { }
     }
 
+    /// <summary>With a RegEx mask, text that does not match the whole expression is not taken:
+    /// when the box is left or Enter is pressed it goes back to the last good text (one set
+    /// while the box has no focus, or one that matched).</summary>
     public class TextEdit : TextBox
     {
+        string good = "";
+
         public TextEdit() : this(new RepositoryItemTextEdit()) { }
 
         internal TextEdit(RepositoryItemTextEdit properties)
@@ -129,6 +135,34 @@ namespace DevExpress.XtraEditors
         public RepositoryItemTextEdit Properties { get; private set; }
         public object EditValue { set { Text = Convert.ToString(value); } }
         public object MenuManager { get; set; }
+
+        void TakeText()
+        {
+            var mask = Properties.Mask;
+            if (mask.MaskType == MaskType.RegEx && !Regex.IsMatch(Text, "^(?:" + mask.EditMask + ")$"))
+                Text = good;
+            good = Text;
+        }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            if (!Focused)
+                good = Text;
+            base.OnTextChanged(e);
+        }
+
+        protected override void OnLeave(EventArgs e)
+        {
+            TakeText();
+            base.OnLeave(e);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter)
+                TakeText();
+            base.OnKeyDown(e);
+        }
 
         void Apply()
         {
@@ -228,6 +262,14 @@ namespace DevExpress.XtraEditors
                 base.Value = Math.Max(Minimum, Math.Min(Maximum, value));
                 UpdateEditText();
             }
+        }
+
+        /// <summary>The value once the typed text is taken (Mono's box takes it only when it counts
+        /// the text as edited, and misses the first change typed after a value is shown).</summary>
+        internal decimal TypedValue()
+        {
+            ValidateEditText();
+            return Value;
         }
 
         protected override void ValidateEditText()

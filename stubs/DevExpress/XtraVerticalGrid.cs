@@ -30,8 +30,8 @@ namespace DevExpress.XtraVerticalGrid
 
     /// <summary>Lays its rows out top to bottom: a header for each category, indented by
     /// nesting, and for each editor row its caption and an editor made from Properties.RowEdit.
-    /// An edit is posted to Properties.Value (raising CellValueChanged) by CloseEditor or when
-    /// the editor loses focus.</summary>
+    /// An edit is posted to Properties.Value (raising CellValueChanged) by CloseEditor, by Enter or
+    /// when the editor loses focus.</summary>
     public class VGridControl : Panel, ISupportInitialize
     {
         bool initializing;
@@ -305,6 +305,8 @@ namespace DevExpress.XtraVerticalGrid.Rows
             Editor.Enabled = enabled;
             Editor.Enter += delegate { Grid?.SetFocusedRow(this); };
             Editor.Leave += delegate { Post(); };
+            Editor.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) Post(); };
+            Editor.TextChanged += delegate { pending |= !showing && Editor.ContainsFocus; };
             ShowValue();
             Grid?.Arrange();
         }
@@ -320,8 +322,9 @@ namespace DevExpress.XtraVerticalGrid.Rows
         }
 
         /// <summary>A user edit (the editor has the focus; a form that walks its controls and sets
-        /// their Text makes none): pending until posted; the repository item's EditValueChanged
-        /// handlers may post it at once through CloseEditor.</summary>
+        /// their Text makes none): pending until posted on Leave or Enter, as is text typed into
+        /// the editor; the repository item's EditValueChanged handlers may post it at once
+        /// through CloseEditor.</summary>
         void OnEdited(object sender, EventArgs e)
         {
             if (showing || !Editor.ContainsFocus)
@@ -334,8 +337,12 @@ namespace DevExpress.XtraVerticalGrid.Rows
         {
             if (!pending)
                 return;
+            // Reading a spin editor takes its typed text, which may post it through EditValueChanged.
+            object value = Properties.RowEdit.GetValue(Editor);
+            if (!pending)
+                return;
             pending = false;
-            Properties.Value = Properties.RowEdit.GetValue(Editor);
+            Properties.Value = value;
         }
     }
 }

@@ -242,6 +242,41 @@ namespace Plugin.Tests
             Assert.Contains("TBS - 1 client(s) configured", Info());
         }
 
+        /// <summary>Types into a row's editor as a user does: focuses it, enters the text and leaves it
+        /// with Tab; returns what the editor shows then.</summary>
+        static string Type(PluginWindow w, string page, string row, string text)
+        {
+            Control editor = (Control)w.Do(() => PluginWindow.Field(PluginWindow.Field(Page(w, page), row), "Editor"));
+            w.Do(() => editor.Focus());
+            w.Do(() => editor.Text = text);
+            w.Do(() => editor.Parent.SelectNextControl(editor, true, true, true, true));
+            return (string)w.Do(() => editor.Text);
+        }
+
+        [Fact]
+        public void TypedNumberIsWritten()
+        {
+            using (PluginWindow w = Open("DO"))
+            {
+                Type(w, "m_FDO", "rowOnTimer", "4");
+                Write(w, false);
+            }
+            Assert.Contains("<OnDelay>40</OnDelay>", File.ReadAllText(Path.Combine(board.Run, "config", "lon_config.xml")));
+        }
+
+        [Fact]
+        public void TypedAddressIsTakenOnlyWhenWellFormed()
+        {
+            using (PluginWindow w = Open())
+            {
+                w.Call("ShowSysConfigForm");
+                w.Until(() => (bool)w.Do(() => ((Form)Page(w, "m_FSysConfig"))?.Visible == true));
+                Assert.Equal("10.0.0.254", Type(w, "m_FSysConfig", "rowDefGateway", "10.0.0.254"));
+                Assert.Equal("10.0.0.254", Type(w, "m_FSysConfig", "rowDefGateway", "192.168.300.1"));
+                Assert.Equal("10.0.0.254", w.Do(() => Config.SYSConfig.DefGateway));
+            }
+        }
+
         [Fact]
         public void SavedSettingsAreReadBackAtTheNextOpen()
         {
