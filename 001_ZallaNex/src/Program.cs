@@ -963,6 +963,11 @@ namespace ZallaNex
                                 OEConsole.Write("DI index (0..1) : ");
                                 OEConsole.GetInteger(out index);
                             }
+                            else if (cmdRes == 3)
+                            {
+                                OEConsole.Write("COM Driver index (0..1) : ");
+                                OEConsole.GetInteger(out index);
+                            }
                             OEConsole.NewLine();
                             Lonworks.LON.PrintNVs(cmdRes - 1, index);
                         }

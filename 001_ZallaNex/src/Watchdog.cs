@@ -19,7 +19,7 @@ namespace ZallaNex
             public int timeout;
             public bool reboot;
             public bool started;
-            public DateTime refreshed;
+            public int refreshed;
         }
 
         private static readonly Dictionary<string, Entry> entries = new Dictionary<string, Entry>();
@@ -78,7 +78,7 @@ namespace ZallaNex
                 Entry e;
                 if (entries.TryGetValue(name, out e))
                 {
-                    e.refreshed = DateTime.Now;
+                    e.refreshed = Environment.TickCount;
                     e.started = true;
                 }
             }
@@ -100,7 +100,7 @@ namespace ZallaNex
             {
                 Entry e;
                 if (entries.TryGetValue(name, out e))
-                    e.refreshed = DateTime.Now;
+                    e.refreshed = Environment.TickCount;
             }
         }
 
@@ -117,7 +117,7 @@ namespace ZallaNex
                     foreach (KeyValuePair<string, Entry> kv in entries)
                     {
                         Entry e = kv.Value;
-                        if (e.started && (DateTime.Now - e.refreshed).TotalMilliseconds > e.timeout)
+                        if (e.started && unchecked(Environment.TickCount - e.refreshed) > e.timeout)
                         {
                             e.started = false;
                             expired.Add(kv.Key);

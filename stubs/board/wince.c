@@ -2,7 +2,12 @@
  * Stand-in for the Windows CE and board DLLs that the firmware calls through DllImport
  * (coredll, iphlpapi, ntlmssp, TdxAllLibrariesDll, TdxHwUtility), mapped onto this library with
  * dllmap lines in GarlaTia.exe.config.
- * - SetLocalTime / SetSystemTime accept the time but leave this machine's clock alone.
+ * - SetLocalTime / SetSystemTime set the board's clock and leave this machine's clock alone: they write
+ *   the offset of the new time from this machine's time (e.g. "+3600s") to the file that
+ *   FAKETIME_TIMESTAMP_FILE names, for libfaketime, under which the start command runs the firmware.
+ * - clock_nanosleep: preloaded by the start command ahead of libfaketime, it passes the sleeps on the
+ *   monotonic clocks, which libfaketime is told to leave alone, to the kernel (libfaketime turns their
+ *   absolute deadlines into invalid ones, on which Mono aborts).
  * - KernelIoControl(IOCTL_HAL_REBOOT) ends the process at once with exit code 3, on which the
  *   board's start command starts the firmware again.
  * - GetAdaptersInfo reports this machine's MAC address in the 32-bit IP_ADAPTER_INFO layout
@@ -12,15 +17,53 @@
  * - Cop_GetSoc reports the board's iMX6 Solo; its SoC temperature is read from this machine's
  *   first thermal zone, or 0 where it shows none.
  */
+#define _GNU_SOURCE
 #include <dirent.h>
+#include <dlfcn.h>
+#include <errno.h>
 #include <stdio.h>
+#include <stdlib.h>
 #include <string.h>
+#include <sys/syscall.h>
+#include <time.h>
 #include <unistd.h>
 
 #define ADAPTER_INFO_SIZE 640
 
-int SetLocalTime(const void *time) { return 1; }
-int SetSystemTime(const void *time) { return 1; }
+typedef struct { unsigned short year, month, day_of_week, day, hour, minute, second, milliseconds; } SYSTEMTIME;
+
+/* This machine's time is read with the system call itself, which libfaketime does not intercept;
+   the file is replaced whole, as libfaketime reads it again at each reading of the clock. */
+static int set_clock(const SYSTEMTIME *st, time_t (*to_time)(struct tm *))
+{
+    struct tm tm = { .tm_year = st->year - 1900, .tm_mon = st->month - 1, .tm_mday = st->day,
+                     .tm_hour = st->hour, .tm_min = st->minute, .tm_sec = st->second, .tm_isdst = -1 };
+    const char *file = getenv("FAKETIME_TIMESTAMP_FILE");
+    char tmp[4096];
+    struct timespec now;
+    time_t t = to_time(&tm);
+    FILE *f;
+    if (file == NULL || t == (time_t)-1 || syscall(SYS_clock_gettime, CLOCK_REALTIME, &now) != 0)
+        return 0;
+    snprintf(tmp, sizeof tmp, "%s.new", file);
+    if ((f = fopen(tmp, "w")) == NULL)
+        return 0;
+    fprintf(f, "%+llds\n", (long long)(t - now.tv_sec));
+    return (fclose(f) == 0) && (rename(tmp, file) == 0);
+}
+
+int SetLocalTime(const SYSTEMTIME *time) { return set_clock(time, mktime); }
+int SetSystemTime(const SYSTEMTIME *time) { return set_clock(time, timegm); }
+
+int clock_nanosleep(clockid_t clock, int flags, const struct timespec *req, struct timespec *rem)
+{
+    static int (*next)(clockid_t, int, const struct timespec *, struct timespec *);
+    if (clock != CLOCK_REALTIME)
+        return syscall(SYS_clock_nanosleep, clock, flags, req, rem) == 0 ? 0 : errno;
+    if (next == NULL)
+        next = (int (*)(clockid_t, int, const struct timespec *, struct timespec *))dlsym(RTLD_NEXT, "clock_nanosleep");
+    return next(clock, flags, req, rem);
+}
 
 #define IOCTL_HAL_REBOOT 0x0101003C
 

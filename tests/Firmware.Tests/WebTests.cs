@@ -132,6 +132,17 @@ namespace Firmware.Tests
         }
 
         [Fact]
+        public void ClockSetOnThePageIsTheClockOfTheConsole()
+        {
+            Get("/security/system_config.html?cmd_type=save_date_time&new_date=2030-01-02&new_time=03%3A04%3A05");
+            board.Skip();
+            board.Type("2\r");
+            Assert.Contains("[02.01.2030  03:04:0", board.Expect("cmd> "));
+            board.Type("q\r");
+            board.Expect("cmd> ");
+        }
+
+        [Fact]
         public void VncCommandStartsAndStopsTheVncServer()
         {
             Assert.Contains("VNC server RUNNING <input type=\"submit\" value=\"Stop\">", Get("/security/system_config.html?cmd_type=cmd_vnc"));
