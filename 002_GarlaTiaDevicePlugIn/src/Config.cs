@@ -427,9 +427,9 @@ namespace GarlaTia.DevicePlugIn
         {
             try
             {
-                // Language index 0 is set before any lookup, because this runs from the FTP event
+                // The saved language is set before any lookup, because this runs from the FTP event
                 // and not from the form.
-                PluginCulture.SetLanguage(0);
+                PluginCulture.SetLanguage(new Properties.Settings().Language);
                 m_Main.UpdateProgress(
                     PluginCulture.GetString("Msg.ReadConfig", "Lettura parametri di configurazione")+string.Format(" [ {0} ] ...", GetFileName(file_index)),
                     progress, true);
@@ -573,7 +573,7 @@ namespace GarlaTia.DevicePlugIn
         {
             try
             {
-                PluginCulture.SetLanguage(0);
+                PluginCulture.SetLanguage(new Properties.Settings().Language);
                 m_Main.UpdateProgress(
                     PluginCulture.GetString("Msg.WriteConfig", "Scrittura parametri di configurazione")+string.Format(" [ {0} ] ...", GetFileName(file_index)),
                     progress, true);

@@ -37,6 +37,7 @@ namespace GarlaTia.DevicePlugIn
 
 		#region Statici
 		private static ResourceManager m_rm;
+		private static System.Collections.Generic.Dictionary<String, String[]> m_texts = new System.Collections.Generic.Dictionary<String, String[]>( );
 		#endregion
 
 		#region Metodi Statici Pubblici
@@ -85,6 +86,26 @@ namespace GarlaTia.DevicePlugIn
 		/// <param name="def_str">La stringa da restituire nel caso non venga trovata la chiave.</param>
 		/// <returns>La stringa relativa alla chiave, se viene trovata, altrimenti 'def_str'</returns>
 		public static String GetString( String key, String def_str )
+		{
+			lock( m_texts )
+			{
+				// A caller that hands back the text last returned for the key (a control translated
+				// again) gets the lookup with the text it gave before, so that a language without the
+				// entry shows the code's own text again.
+				String[] texts;
+				if( !m_texts.TryGetValue( key, out texts ) )
+				{
+					m_texts[ key ] = texts = new String[ 2 ];
+				}
+				if( def_str != texts[ 1 ] )
+				{
+					texts[ 0 ] = def_str;
+				}
+				return texts[ 1 ] = Lookup( key, texts[ 0 ] );
+			}
+		}
+
+		private static String Lookup( String key, String def_str )
 		{
 			String str;
 

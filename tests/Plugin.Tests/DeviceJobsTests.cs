@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
@@ -102,6 +103,33 @@ namespace Plugin.Tests
                     Assert.Equal(" Versione: 1.0.0  ", w.Status("tsDeviceVersion"));
                     Assert.Equal(" OK - ONLINE ", w.Status("tsDeviceState"));
                 }
+        }
+
+        [Fact]
+        public void LanguageChosenInTheOptionsTranslatesTheWindowAndItsMessages()
+        {
+            // The window's thread runs the steps as it runs clicks, without the culture of this thread.
+            using (PluginWindow w = Open())
+            using (ExecutionContext.SuppressFlow())
+            {
+                Func<int, string> choose = language =>
+                {
+                    w.Call("btnOptions_Click");
+                    FOptions options = w.Dialog<FOptions>();
+                    w.Do(() =>
+                    {
+                        ((ComboBoxEdit)PluginWindow.Field(options, "cbLanguage")).SelectedIndex = language;
+                        ((Button)PluginWindow.Field(options, "btnOk")).PerformClick();
+                        return null;
+                    });
+                    w.Until(() => !(bool)w.Do(() => options.Visible));
+                    return w.Status("btnSave");
+                };
+                Assert.Equal("Save", choose(PluginCulture.EN));
+                w.Call("btnReboot_ItemClick");
+                Assert.Equal("Reboot the device?", w.Answer("No"));
+                Assert.Equal("Salva", choose(PluginCulture.IT));
+            }
         }
 
         [Fact]
@@ -422,7 +450,10 @@ namespace Plugin.Tests
             }
             finally
             {
-                new GarlaTia.DevicePlugIn.Properties.Settings().Reset();
+                // Mono's settings provider resets only the values that were read.
+                GarlaTia.DevicePlugIn.Properties.Settings saved = new GarlaTia.DevicePlugIn.Properties.Settings();
+                if (saved.Language != 0 || !saved.CheckVersion)
+                    saved.Reset();
             }
         }
 

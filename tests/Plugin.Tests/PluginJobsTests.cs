@@ -23,6 +23,8 @@ namespace Plugin.Tests
         {
             string registry = Path.Combine(Path.GetTempPath(), "plugin-tests-registry-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
+            // The windows' settings (the language chosen in the options, for one) are the run's own.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(registry, "data"));
             // Mono's X input method is not safe while two threads run window loops (the launch job's and
             // the windows' own thread): the tests type no text through it.
             Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");

@@ -77,6 +77,7 @@ namespace GarlaTia.DevicePlugIn.Forms
             MainMenu.Enabled = false;
             PluginCulture.SetLanguage(m_setting.Language);
             PluginCulture.Translate(this);
+            PluginCulture.TranslateMenu(this, MainMenu);
             Text = caption;
             Update();
         }
@@ -102,6 +103,7 @@ namespace GarlaTia.DevicePlugIn.Forms
                 init = true;
                 PluginCulture.SetLanguage(m_setting.Language);
                 PluginCulture.Translate(this);
+                PluginCulture.TranslateMenu(this, MainMenu);
                 m_LcaSystem = lca_system;
                 m_LcaObject = lca_object;
                 m_Server = lca_server;
@@ -333,6 +335,7 @@ namespace GarlaTia.DevicePlugIn.Forms
                 m_setting.Reload();
                 defaultLookAndFeel.LookAndFeel.SkinName = m_setting.Skin;
                 PluginCulture.Translate(this);
+                PluginCulture.TranslateMenu(this, MainMenu);
                 tsDeviceVersion.Caption = PluginCulture.GetString("MainForm.tsDeviceVersion", " Versione: ") + string.Format("{0}.{1}.{2}", hostVersion.Major, hostVersion.Minor, hostVersion.Revision) + "  ";
                 tsDeviceName.Caption = PluginCulture.GetString("MainForm.tsDeviceName", " Dispositivo: ") + m_device.Name + "  ";
                 if (m_ActiveForm == m_FSysConfig)
