@@ -417,6 +417,7 @@ namespace Firmware.Tests
             Assert.Equal(new byte[17], ev.Skip(1));
             Thread.Sleep(1000);   // the rewind date counts whole seconds
             DateTime since = DateTime.Now;
+            Thread.Sleep(1000);   // the keep-alives set the firmware's clock to whole seconds: it may be one behind
 
             Assert.Equal(Gateway.Ok(0x14), gtw.Send(0x14, 2));
             Assert.Equal(Gateway.Ok(0x03), gtw.Send(Gateway.Gate(2, 3)));
