@@ -1208,9 +1208,10 @@ namespace ZallaNex
                                                     // if that alarm is enabled. For example, stored PIN
                                                     // 1234 and entered 1235.
                                                     if ((gate_cnf.SilentAlarm == GateConfig.SilentAlm.PinPlusOne) &&
-                                                        (PinReceived[gate, reader] == (match_badge.PinNr + 1)))
+                                                        (PinReceived[gate, reader] == (match_badge.PinNr + 1)) && (match_badge.PinNr != 0))
                                                     {
                                                         GrantAccess(gate, reader, match_badge.BadgeNr, 0x00);
+                                                        SetPinError(gate, reader, match_badge.BadgeNr, false);
                                                         if (gate_cnf.AlarmEnabled(GateConfig.AlmMask.SilentAlm))
                                                         {
                                                             FilesSQL.EventsSQL.Add(new Event(Event.MakeSender(gate, reader), Event.EvtCode.SilentAlarm, match_badge.BadgeNr, 0));
@@ -1772,7 +1773,7 @@ namespace ZallaNex
 
                 if (deny_cause == DenyCause.BadgeEnabled)
                 {
-                    switch (IDMode[data.gate, data.reader])
+                    switch (IDMode[gate, reader])
                     {
                         // Badge Only
                         case GateConfig.IDMode.Badge:

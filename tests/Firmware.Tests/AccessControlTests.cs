@@ -56,13 +56,13 @@ namespace Firmware.Tests
             return wait ? Diag(node, gate) : null;
         }
 
-        /// <summary>Keys typed at a keypad; the diagnostic they give.</summary>
-        static string Keys(LonNode node, int gate, int reader, string keys)
+        /// <summary>Keys typed at a keypad; the diagnostic they give, if waited for.</summary>
+        static string Keys(LonNode node, int gate, int reader, string keys, bool wait = true)
         {
             byte[] v = new byte[31];
             Encoding.ASCII.GetBytes(keys).CopyTo(v, 0);
             node.WriteNV(18 + gate + 8 * reader, v);
-            return Diag(node, gate);
+            return wait ? Diag(node, gate) : null;
         }
 
         /// <summary>Waits for the firmware to send this value of its NV; updates still queued from before are passed over.</summary>
@@ -200,7 +200,9 @@ namespace Firmware.Tests
                 }
                 Card(node, 0, 1, "12303001", false);
                 Assert.Equal("Denied - PIN BLOCKED", Keys(node, 0, 1, "4321"));
-                ExpectEvents("100 114 100 100 113 101/4 101/4 101/9");
+                Keys(node, 0, 1, "1", false);   // the PIN before the badge: 1 is no duress PIN for a stored PIN 0
+                Assert.Equal("Denied - WRONG PIN", Card(node, 0, 1, "12303003"));
+                ExpectEvents("100 114 100 100 113 101/4 101/4 101/9 101/4");
 
                 Send(Gateway.Gate(0, 1, idMode: 5));
                 Events();
