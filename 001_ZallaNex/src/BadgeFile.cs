@@ -147,9 +147,12 @@ namespace ZallaNex
                 // in Insert.
                 cmd.ExecuteNonQuery();
 
-                // This index name is fixed and not prefixed with the table name. It is created
-                // right after the table, and SQLite drops an index together with its table, so a
-                // rebuild does not collide with the old one.
+                // This index name is fixed and not prefixed with the table name. A renamed backup
+                // table keeps its index under this name, so any existing one is dropped before the
+                // index is created right after the table.
+                cmd.CommandText = "DROP INDEX IF EXISTS BadgePinNr_Index";
+                cmd.ExecuteNonQuery();
+
                 cmd.CommandText = string.Format("CREATE INDEX BadgePinNr_Index ON {0} (BadgeNr ASC, PinNr ASC)", TableName);
 
                 cmd.ExecuteNonQuery();
