@@ -67,6 +67,10 @@ namespace ZallaNex
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = String.Format("ALTER TABLE {0} RENAME TO {0}_BAK", Table2Name);
                 cmd.ExecuteNonQuery();
+                cmd.CommandText = "DROP INDEX IF EXISTS IDException_Index";
+                cmd.ExecuteNonQuery();
+                cmd.CommandText = "DROP INDEX IF EXISTS IDException_Interval_Index";
+                cmd.ExecuteNonQuery();
 
                 CreateTable(dbConn);
 
