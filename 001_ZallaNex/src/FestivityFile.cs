@@ -60,6 +60,8 @@ namespace ZallaNex
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = String.Format("ALTER TABLE {0} RENAME TO {0}_BAK", TableName);
                 cmd.ExecuteNonQuery();
+                cmd.CommandText = "DROP INDEX IF EXISTS IDFestivity_Index";
+                cmd.ExecuteNonQuery();
 
                 CreateTable(dbConn);
 
