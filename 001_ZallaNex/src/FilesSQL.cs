@@ -145,6 +145,17 @@ namespace ZallaNex
 				SysLog.Write(SysLog.LogType.Error, "Access Data",
 									string.Format("Unable to initialize the Access Control Database. {0}\r\n{1}", e.Message, e.StackTrace));
 
+				//*** Busy, locked or I/O errors leave the existing database untouched
+				SQLiteException sqlEx = e as SQLiteException;
+				if (sqlEx != null)
+				{
+					SQLiteErrorCode code = (SQLiteErrorCode)((int)sqlEx.ResultCode & 0xFF);
+					if (code == SQLiteErrorCode.Busy || code == SQLiteErrorCode.Locked || code == SQLiteErrorCode.IoErr)
+					{
+						return -255;
+					}
+				}
+
 				//*** Database initialization error, delete and recreate
 				if (CreateDB() == 0)
 				{
