@@ -73,10 +73,10 @@ namespace ZallaNex
 
         public static bool VerifyAuthenticationData(byte[] buf, int offset)
         {
-            if (!enabled || buf == null)
+            if (!enabled)
                 return true;
 
-            if (buf.Length < offset + AUTH_LEN)
+            if (buf == null || buf.Length < offset + AUTH_LEN)
                 return false;
 
             for (int i = 0; i< AUTH_LEN ; i ++)
