@@ -802,8 +802,16 @@ namespace ZallaNex
                     b.PinNr = BitConverter.ToUInt32(data, 1 + 8);
 
                     b.ReaderMask = BitConverter.ToUInt16(data, 1 + 12);
-                    b.ValidFrom = new DateTime(data[15] + 1900, data[16], data[17], data[18], data[19], 0);
-                    b.ValidTo = new DateTime(data[20] + 1900, data[21], data[22], data[23], data[24], 0);
+                    try
+                    {
+                        b.ValidFrom = new DateTime(data[15] + 1900, data[16], data[17], data[18], data[19], 0);
+                        b.ValidTo = new DateTime(data[20] + 1900, data[21], data[22], data[23], data[24], 0);
+                    }
+                    catch
+                    {
+                        SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
+                        return;
+                    }
 
                     b.Options = BitConverter.ToUInt16(data, 25);
                     b.AccessLevel = data[27];
@@ -1141,7 +1149,7 @@ namespace ZallaNex
 
                         ex.ID = BitConverter.ToUInt16(data, 1);
 
-                        for (int i = 0; i < 8; i++)
+                        for (int i = 0; i < 16; i++)
                         {
                             if (data[3 + 10 * i] != 0)
                                 ex.From[i] = new DateTime(data[3 + 10 * i] + 1900, data[4 + 10 * i], data[5 + 10 * i], data[6 + 10 * i], data[7 + 10 * i], 0);
@@ -1310,8 +1318,16 @@ namespace ZallaNex
                     Festivity fest = new Festivity();
 
                     fest.ID = BitConverter.ToUInt16(data, 1);
-                    fest.From = new DateTime(data[3] + 1900, data[4], data[5], data[6], data[7], 0);
-                    fest.To = new DateTime(data[3] + 1900, data[4], data[5], data[8], data[9], 0);
+                    try
+                    {
+                        fest.From = new DateTime(data[3] + 1900, data[4], data[5], data[6], data[7], 0);
+                        fest.To = new DateTime(data[3] + 1900, data[4], data[5], data[8], data[9], 0);
+                    }
+                    catch
+                    {
+                        SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
+                        return;
+                    }
                     fest.Periodic = Convert.ToBoolean(data[10]);
 
                     DataFile.FileResult fstRes;

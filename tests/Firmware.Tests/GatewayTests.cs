@@ -343,6 +343,9 @@ namespace Firmware.Tests
 
             Assert.Equal(Gateway.Ok(0x04), gtw.Send(Gateway.Badge(14, pin: 4321, readers: 0x0003, level: 5, timetable: 2, exception: 3)));
             Assert.Equal(Gateway.Ok(0x04), gtw.Send(Gateway.Badge(14, pin: 1234, readers: 0x0003, level: 5, timetable: 2, exception: 3)));
+            byte[] noDate = Gateway.Badge(15);
+            noDate[16] = 0;   // valid from month 0: an invalid argument, and the link stays
+            Assert.Equal(Gateway.Ok(0x04, 4), gtw.Send(noDate));
             Assert.Equal(Gateway.Ok(0x05), gtw.Send(Gateway.Msg(0x05, 11UL)));
             Assert.Equal(3, gtw.Send(Gateway.KeepAlive())[7]);
 
@@ -380,12 +383,15 @@ namespace Firmware.Tests
             Assert.Equal(Gateway.Ok(0x0C), gtw.Send(Gateway.Exception(31, from, to, false)));
             Assert.Equal(Gateway.Ok(0x0F), gtw.Send(0x0F));
             Assert.Equal(Gateway.Ok(0x0C), gtw.Send(Gateway.Exception(32, from, to, true)));
+            DateTime last = new DateTime(2031, 1, 2, 8, 0, 0);   // the 16th interval, enabled in the second mask byte
+            Assert.Equal(Gateway.Ok(0x0C), gtw.Send(Gateway.Msg(0x0C, (ushort)33, new byte[150], last, last.AddHours(1), 0, 0x80)));
             Assert.Equal(Gateway.Ok(0x0D), gtw.Send(Gateway.Msg(0x0D, (ushort)31)));
-            Assert.Equal(1, gtw.Send(Gateway.KeepAlive())[11]);
+            Assert.Equal(2, gtw.Send(Gateway.KeepAlive())[11]);
 
-            string exceptions = board.View("4\r");
+            string exceptions = board.View("4\r\r");
             Assert.Contains("Exception ID : 32", exceptions);
             Assert.Contains("Enabled = True", exceptions);
+            Assert.Contains("From : " + last + ", To : " + last.AddHours(1) + ", Enabled = True", exceptions);
         }
 
         [Fact]
