@@ -534,7 +534,8 @@ namespace ZallaNex.Lonworks
             majorVer = major_ver;
             minorVer = minor_ver;
             // Each report pushes the Undefined timeout 5 s further out, with no repeat.
-            timerLonStatus.Change(5000, 0);
+            if (timerLonStatus != null)
+                timerLonStatus.Change(5000, 0);
             // A node and subnet of zero are taken to mean the addressing is unknown, so the
             // identities are asked for again.
             if ((nodeId == 0)&&(subnetId == 0)) lon_driver.QueryID();
