@@ -151,7 +151,7 @@ namespace ZallaNex.Lonworks {
         Thread LonReadTask;
         Thread LonWriteTask;
         byte[] in_buffer = new byte[BUFFER_SIZE];
-        static AutoResetEvent writeEvent; // used with WriteTask. Indicates when a new command can be sent and when task should stop
+        AutoResetEvent writeEvent; // used with WriteTask. Indicates when a new command can be sent and when task should stop
         #region Constructor
         public LonSerialDriver(string port) {
             com = new SerialPort(port);
@@ -173,8 +173,7 @@ namespace ZallaNex.Lonworks {
             stopRead = false;
             LonReadTask.Start();
 
-            // writeEvent is static, so creating a second driver replaces the event the first
-            // driver's write task waits on.
+            // Each driver has its own writeEvent, waited on only by its own write task.
             writeEvent = new AutoResetEvent(false);
             LonWriteTask = new Thread(WriteTask);
             writeTaskRunning = false;
@@ -184,7 +183,7 @@ namespace ZallaNex.Lonworks {
 #endregion
         #region Public Methods
         /// <summary>
-        /// Only signals both tasks to stop; the read task exits once its blocking Read returns or
+        /// Signals both tasks to stop and closes the port; the read task exits once its blocking Read returns or
         /// throws, so poll IsShutDown to know when both have finished.
         /// </summary>
         public void Shutdown() {
@@ -192,6 +191,7 @@ namespace ZallaNex.Lonworks {
                 stopRead = true;
                 stopWrite = true;
                 writeEvent.Set();
+                com.Close();
             } catch {
             }
         }
