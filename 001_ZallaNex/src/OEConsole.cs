@@ -75,6 +75,8 @@ namespace ZallaNex
                 writeEvent = new System.Threading.AutoResetEvent(false);
 
 
+                // clear the stop flag left by an earlier shutdown
+                stopThread = false;
                 // create the new list
                 writeList = new List<string>();
                 // create the new thread
@@ -160,6 +162,9 @@ namespace ZallaNex
                 // end of try
                 catch
                 {
+                    // stop even if the final write failed
+                    if (stopThread == true)
+                        break;
                 }
             }
             // end of while
@@ -342,13 +347,21 @@ namespace ZallaNex
                     // get a character
                     c = ReadChar();
 
+                    // skip a '\n' that directly follows the '\r' which ended the previous line
+                    if (c == '\n' && lastWasReturn)
+                    {
+                        lastWasReturn = false;
+                        continue;
+                    }
+                    lastWasReturn = (c == '\r');
+
                     // if its an end of line char
                     if (c == 0 ||
                         c == '\n' ||
                         c == '\r')
                     {
-                        // Either '\n' or '\r' ends the line, so a terminal sending "\r\n" leaves
-                        // the '\n' to end the next read with an empty string.
+                        // Either '\n' or '\r' ends the line; a '\n' right after a '\r' is
+                        // skipped so "\r\n" ends only one line.
                         break;
                     }
                     str = str + c;
@@ -507,5 +520,8 @@ namespace ZallaNex
 
         // lock object for the write list
         private static object myLock = new object();
+
+        // true when the last character read was a carriage return
+        private static bool lastWasReturn;
     }
 }

@@ -141,6 +141,10 @@ namespace Firmware.Tests
             Assert.Contains("New date/time  28.02.2031  10:00:00", Ask("0", "Confirm ? (y/[n]) : "));
             Ask("y", "Date/Time successfully changed.");
             Key();
+            board.Type("2\r\n2031\r\n3\r\n1\r\n9\r\n0\r\n0\r\n");   // a terminal that ends its lines with CR LF
+            Assert.Contains("New date/time  01.03.2031  09:00:00", board.Expect("Confirm ? (y/[n]) : "));
+            board.Type("n\r\n");
+            board.Expect("cmd> ");
             Ask("q");
         }
 
