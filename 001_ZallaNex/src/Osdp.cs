@@ -829,6 +829,8 @@ namespace ZallaNex
                             // cleared, so it is not carried into a later read.
                             if (mConfig.Devices[dev_idx].keyb != "")
                             {
+                                ZallaNex.Lonworks.LON.nviKeyboard[gate, reader].Value = mConfig.Devices[dev_idx].keyb;
+                                ZallaNex.Lonworks.LON.nviKeyboard[gate, reader].Send(false);
                                 AccessControlTask.OnLonNVUpdate(ZallaNex.Lonworks.LON.nviKeyboard[gate, reader]);    // Pin Code bleeding
                                 OEConsole.DebugLine(string.Format("{0} -> Device[{1}] Resp : KEYPAD (Pin = {2})", MODULE_NAME, dev_idx, mConfig.Devices[dev_idx].keyb));
                                 mConfig.Devices[dev_idx].keyb = "";
@@ -851,6 +853,8 @@ namespace ZallaNex
                             }
                             if (mConfig.Devices[dev_idx].keyb != "")
                             {
+                                ZallaNex.Lonworks.LON.nviKeyboard[gate, reader].Value = mConfig.Devices[dev_idx].keyb;
+                                ZallaNex.Lonworks.LON.nviKeyboard[gate, reader].Send(false);
                                 AccessControlTask.OnLonNVUpdate(ZallaNex.Lonworks.LON.nviKeyboard[gate, reader]);    // Pin Code bleeding
                                 OEConsole.DebugLine(string.Format("{0} -> Device[{1}] Resp : KEYPAD (Pin = {2})", MODULE_NAME, dev_idx, mConfig.Devices[dev_idx].keyb));
                                 mConfig.Devices[dev_idx].keyb = "";
@@ -929,7 +933,7 @@ namespace ZallaNex
                     System.Threading.Thread.Sleep(2);
                     comPort.Write(frame.data, 0, frame.data.Length);
                     wait_write = 0;
-                    while (comPort.BytesToWrite > 0 || wait_write > 5)
+                    while (comPort.BytesToWrite > 0)
                     {
                         wait_write++;
                         System.Threading.Thread.Sleep(1);
