@@ -55,6 +55,13 @@ namespace ZallaNex
                 cmd.CommandText = String.Format("ALTER TABLE {0} RENAME TO {0}_BAK", Table2Name);
                 cmd.ExecuteNonQuery();
 
+                // Release index names kept by renamed tables
+                cmd.CommandText = "DROP INDEX IF EXISTS IDTimetable_Index";
+                cmd.ExecuteNonQuery();
+
+                cmd.CommandText = "DROP INDEX IF EXISTS IDTimetable_Interval_Index";
+                cmd.ExecuteNonQuery();
+
                 // Create blank tables
                 CreateTable(dbConn);
 
