@@ -516,8 +516,9 @@ namespace GarlaTia.DevicePlugIn
                                 // Al termine della funzione dovrebbero essere
                                 // aggiornati tutti i parametri dell'MdI
                                 m_Main.UpdateProgress("", 0, false);
-                                // Unlike the other end-of-chain paths, host polling is not turned
+                                // As on the other end-of-chain paths, host polling is turned
                                 // back on here.
+                                m_Main.EnableHostPoll(true);
                                 m_Main.EnableMainMenu(true);
                                 break;
                             }
@@ -680,7 +681,8 @@ namespace GarlaTia.DevicePlugIn
                         // Al termine della funzione dovrebbero essere
                         // aggiornati tutti i parametri dell'MdI
                         m_Main.UpdateProgress("", 0, false);
-                        // Host polling is not turned back on in this error path.
+                        // Host polling is turned back on in this error path too.
+                        m_Main.EnableHostPoll(true);
                         m_Main.EnableMainMenu(true);
                     }
 
