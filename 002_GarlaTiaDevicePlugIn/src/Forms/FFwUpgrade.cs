@@ -108,6 +108,7 @@ namespace GarlaTia.DevicePlugIn.Forms
                     XtraMessageBox.Show(PluginCulture.GetString("Msg.InvalidFirwmare", "Firmware non valido"),
                                         PluginCulture.GetString("Msg.Error", "Errore"),
                                         MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    beFile.Text = "";
                 }
             }
         }
