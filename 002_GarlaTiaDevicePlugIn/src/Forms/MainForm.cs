@@ -133,6 +133,7 @@ namespace GarlaTia.DevicePlugIn.Forms
                             res = XtraMessageBox.Show(PluginCulture.GetString("Msg.VersionWarning2", "La versione dell'applicazione presente nel dispositivo implementa delle funzionalità non gestite da questa versione di PlugIn.\nSi desidera continuare ?"), PluginCulture.GetString("Msg.Warning", "Avverimento"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                         if (res != DialogResult.Yes)
                         {
+                            init = false;
                             Visible = false;
                             return;
                         }
@@ -164,6 +165,7 @@ namespace GarlaTia.DevicePlugIn.Forms
             }
             catch(Exception ex)
             {
+                init = false;
                 XtraMessageBox.Show(PluginCulture.GetString("Msg.PluginInitError", "Si é verificato un errore durante l'inizializzazione del plugin.\n") + ex.Message, PluginCulture.GetString("Msg.PluginError", "Errore PlugIn"), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
@@ -248,7 +250,8 @@ namespace GarlaTia.DevicePlugIn.Forms
         {
             if (!Visible && !init)
             {
-                pollThread.Abort();
+                if (pollThread != null)
+                    pollThread.Abort();
                 if (!m_StandAlone)
                     Process.GetCurrentProcess().Kill();
             }
@@ -796,11 +799,11 @@ namespace GarlaTia.DevicePlugIn.Forms
                     }
                     foreach(Ionic.Zip.ZipEntry file in zip)
                     {
-                        file.ExtractWithPassword(path, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently, CONFIG_PWD);
                         foreach(XMLBaseConfig cnf in Config.ConfigFiles)
                         {
                             if(file.FileName == cnf.FileIndex.ToString())
                             {
+                                file.ExtractWithPassword(path, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently, CONFIG_PWD);
                                 cnf.ReadXML(path + file.FileName);
                                 File.Delete(path + file.FileName);
                                 break;
