@@ -640,9 +640,9 @@ namespace GarlaTia
                   // the counter when a new packet starts.
                   if (++mFtpData.retryCnt <= MAX_RETRY)
                   {
-                    // filePosition stays 0 until the first data packet is built, so a failure
-                    // before then repeats the put request instead of a packet.
-                    if (mFtpData.filePosition != 0)
+                    // filePosition and pktSequence are both 0 until the first data packet is
+                    // built, so a failure before then repeats the put request instead of a packet.
+                    if (mFtpData.filePosition != 0 || mFtpData.pktSequence != 0)
                       SendPacket(true);
                     else
                       SendFile(mFtpData.fileIndex);
@@ -791,7 +791,7 @@ namespace GarlaTia
           }
           else if (mActiveCmd == FtpCommand.FtpPut)
           {
-            if (mFtpData.filePosition != 0)
+            if (mFtpData.filePosition != 0 || mFtpData.pktSequence != 0)
               SendPacket(true);
             else
               SendFile(mFtpData.fileIndex);
