@@ -470,12 +470,12 @@ namespace GarlaTia.DevicePlugIn
 					}
 
 					fp.UpdateProgress(60);
-					// found is reset once before the object loop but not for each object; after
-					// the first match, later objects without an entry are not checked again.
+					// found is reset for each object, so every object without an entry gets one.
 					found = false;
 					lmos = template.Interface.LonMarkObjects;
 					for (int lmo_i = 1; lmo_i <= lmos.Count; lmo_i++)
 					{
+						found = false;
 						apps = lmos[lmo_i].ComponentApps;
 						for (int i = 1; i <= apps.Count; i++)
 						{
