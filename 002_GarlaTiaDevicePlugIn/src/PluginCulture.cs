@@ -115,7 +115,7 @@ namespace GarlaTia.DevicePlugIn
 				// resource value never blanks a caption.
 				if( ( str = m_rm.GetString( key ) ) == null || str == "" )
 				{
-					return def_str;
+					throw new MissingManifestResourceException( key );
 				}
 
 				return str;
@@ -124,8 +124,8 @@ namespace GarlaTia.DevicePlugIn
 			{
 				try
 				{
-					// The "Shared" entry is tried only when the first lookup throws, not when it
-					// returns null. The first token is replaced: "FMain.btnOk" becomes
+					// The "Shared" entry is tried when the first lookup throws or finds no
+					// value. The first token is replaced: "FMain.btnOk" becomes
 					// "Shared.btnOk" and "FMain.menu.item" becomes "Shared.menu.item". A key
 					// without a dot gets no fallback.
 					String[] tokens = key.Split( '.' );
@@ -188,9 +188,8 @@ namespace GarlaTia.DevicePlugIn
 		/// <param name="menu">Il menù da tradurre, può essere nullo ma genererà degli errori non gestiti</param>
 		public static void TranslateMenu( Form form, ContextMenuStrip menu )
 		{
-			// Every item must be a ToolStripMenuItem; the foreach cast throws on a separator or
-			// any other item type.
-			foreach( ToolStripMenuItem mi in menu.Items )
+			// Every item, including separators and other item types, is looked up by name.
+			foreach( ToolStripItem mi in menu.Items )
 			{
 				mi.Text = GetString( form.Name + "." + menu.Name + "." + mi.Name, mi.Text );
 			}
