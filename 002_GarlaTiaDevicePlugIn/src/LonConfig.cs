@@ -116,9 +116,9 @@ namespace GarlaTia.DevicePlugIn
                 public decimal nvoCommAlm_MaxSendT;
                 
                 /// <summary>
-                /// Defaults in seconds: 0.5 s badge/PIN time, 60 s communication timeout, 3 s for
+                /// Defaults in seconds: 5 s badge/PIN time, 60 s communication timeout, 3 s for
                 /// both alarm durations, 1 s for pre-alarm on and off. In the XML they are written
-                /// as 5, 600, 30 and 10.
+                /// as 50, 600, 30 and 10.
                 /// </summary>
                 public GateObj()
                 {                                                           
