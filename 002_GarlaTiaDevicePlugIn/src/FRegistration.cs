@@ -32,7 +32,7 @@ namespace GarlaTia.DevicePlugIn
                 // The designer Tags "0" to "3" pick the label and button pair to highlight. A new
                 // button wired here needs its own Tag and a matching case in both this handler and
                 // Btn_MouseLeave.
-                switch ((int)(Convert.ToInt32((sender as DevExpress.XtraEditors.SimpleButton).Tag)))
+                switch (Convert.ToInt32((sender as DevExpress.XtraEditors.SimpleButton).Tag))
                 {
                     case 0:
                         lRegister.ForeColor = System.Drawing.Color.Blue;
@@ -63,7 +63,7 @@ namespace GarlaTia.DevicePlugIn
         {
             if (sender is DevExpress.XtraEditors.SimpleButton)
             {
-                switch ((int)(Convert.ToInt32((sender as DevExpress.XtraEditors.SimpleButton).Tag)))
+                switch (Convert.ToInt32((sender as DevExpress.XtraEditors.SimpleButton).Tag))
                 {
                     case 0:
                         lRegister.ForeColor = System.Drawing.Color.Black;

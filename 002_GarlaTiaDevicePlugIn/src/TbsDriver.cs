@@ -111,7 +111,7 @@ namespace GarlaTia
       {
         // The ftp file index is stored for the base class to use. EXT_KEY combines a fixed
         // identifier with the driver name.
-        ftpFileIndex = (int)ftp_file_index;
+        ftpFileIndex = ftp_file_index;
         EXT_KEY = String.Format("{0};{1}", "9FFFB13232840400", "TBSDriver");
         DefaultConfig();
       }

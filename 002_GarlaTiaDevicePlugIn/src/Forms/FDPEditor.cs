@@ -124,14 +124,14 @@ namespace GarlaTia.DevicePlugIn.Forms
                         // 255 maps to the last list entry, the NUL item. Any other byte is used
                         // directly as the index, so the list order must match the enum values.
                         if (m_DPValue[0] == 255)
-                            lbOccupancy.SelectedIndex = (int)lbOccupancy.Items.Count - 1;
+                            lbOccupancy.SelectedIndex = lbOccupancy.Items.Count - 1;
                         else
                             lbOccupancy.SelectedIndex = m_DPValue[0];
                         break;
                     case SNVTType.SNVT_hvac_mode:
                         tpHvacMode.PageVisible = true;
                         if (m_DPValue[0] == 255)
-                            lbHvacMode.SelectedIndex = (int)lbHvacMode.Items.Count - 1;
+                            lbHvacMode.SelectedIndex = lbHvacMode.Items.Count - 1;
                         else
                             lbHvacMode.SelectedIndex = m_DPValue[0];
                         break;
