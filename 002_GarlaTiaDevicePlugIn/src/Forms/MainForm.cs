@@ -359,7 +359,7 @@ namespace GarlaTia.DevicePlugIn.Forms
                     default:                                        // Italiano
                         proc.StartInfo.FileName = DOC_FILE;
                         break;
-                    case 1:                                         // Inglese
+                    case PluginCulture.EN:                          // Inglese
                         if(File.Exists(Application.StartupPath + "\\" + DOC_FILE_EN))
                             proc.StartInfo.FileName = DOC_FILE_EN;  // Se esiste manuale in inglese viene eseguito il pdf in lingua inglese.
                         else
@@ -752,7 +752,7 @@ namespace GarlaTia.DevicePlugIn.Forms
                     {
                         crc += file.Crc;
                     }
-                    zip.Comment = string.Format("{0}|{1}|{2}", PluginObject.ProgramID, 1, crc);
+                    zip.Comment = string.Format("{0}|{1}|{2}", PluginObject.ProgramID, Config.CONFIG_VERSION, crc);
                     zip.Save(saveFileDialog.FileName);
                     foreach(XMLBaseConfig cnf in Config.ConfigFiles)
                     {
@@ -792,7 +792,7 @@ namespace GarlaTia.DevicePlugIn.Forms
                         XtraMessageBox.Show(PluginCulture.GetString("Msg.WrongFileFormat", "Il formato del file selezionato non é valido."), PluginCulture.GetString("Msg.PluginError", "Errore PlugIn"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
                     }
-                    if(Convert.ToInt32(info[1]) > 1)
+                    if(Convert.ToInt32(info[1]) > Config.CONFIG_VERSION)
                     {
                         XtraMessageBox.Show(PluginCulture.GetString("Msg.WrongConfigVer", "Questa versione di plugin non é compatibile con le configurazioni contenute nel file selezionato.\nAggiornare il plugin con l'ultima versione disposnibile."), PluginCulture.GetString("Msg.PluginError", "Errore PlugIn"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
