@@ -811,7 +811,7 @@ namespace GarlaTia.DevicePlugIn
                                 // This counter lives per gate element, not per FacilityCodes
                                 // element. Extra FacilityCodes blocks in the same gate continue
                                 // the count instead of starting again at FacilityCode_1.
-                                uint channel_count = 0;                                
+                                uint fc_count = 0;                                
 
                                 foreach (System.Xml.XmlNode leaf in node.ChildNodes)
                                 {
@@ -927,16 +927,16 @@ namespace GarlaTia.DevicePlugIn
                                             // Only the first NUM_FC entries are taken. Any after
                                             // the third are ignored, and fewer than three leave
                                             // the remaining codes unchanged.
-                                            if (channel_count < NUM_FC)
+                                            if (fc_count < NUM_FC)
                                             {
-                                                if (channel_count == 0)
+                                                if (fc_count == 0)
                                                 {gateObj[i].FacilityCode_1 = subleaf.InnerText;}
-                                                else if (channel_count == 1)
+                                                else if (fc_count == 1)
                                                 {gateObj[i].FacilityCode_2 = subleaf.InnerText;}
-                                                else if (channel_count == 2)
+                                                else if (fc_count == 2)
                                                 {gateObj[i].FacilityCode_3 = subleaf.InnerText;}
 
-                                                channel_count++;
+                                                fc_count++;
                                             }
                                         }
                                     }
