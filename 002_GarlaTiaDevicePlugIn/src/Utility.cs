@@ -168,17 +168,17 @@ namespace GarlaTia.DevicePlugIn
 
 		public static decimal ConvertToTemp(byte h_byte, byte l_byte)
 		{
-			decimal rot = 0.0m;
+			decimal temp = 0.0m;
 			// Signed big-endian word in hundredths; 0x0960 = 2400 gives 24.00, and 0xFF9C = 65436
 			// gives -1.00.
 			decimal val = h_byte * 256 + l_byte;
 
 			if (val <= 32767)
-				rot = val / 100m;
+				temp = val / 100m;
 			else
-				rot = 0 - (65536 - val) / 100m;
+				temp = 0 - (65536 - val) / 100m;
 
-			return rot;
+			return temp;
 		}
 
 		public static void ConvertFromTemp(decimal temp, ref byte[] ba, int index)
