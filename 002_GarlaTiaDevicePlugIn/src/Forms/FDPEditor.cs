@@ -315,13 +315,13 @@ namespace GarlaTia.DevicePlugIn.Forms
                 }
                 else if (snvtType == 79) // SNVT_lux
                 {
-                    int l_ = dp[0] * 256 + dp[1];
-                    strResult = String.Format(" {0}", l_.ToString());
+                    int lux = dp[0] * 256 + dp[1];
+                    strResult = String.Format(" {0}", lux.ToString());
                 }
                 else if (snvtType == 8) // SNVT_count
                 {
-                    int l_ = dp[0] * 256 + dp[1];
-                    strResult = String.Format(" {0}", l_.ToString());
+                    int count = dp[0] * 256 + dp[1];
+                    strResult = String.Format(" {0}", count.ToString());
                 }
                 else if (snvtType == 105) // SNVT_temp_p
                 {
@@ -445,13 +445,13 @@ namespace GarlaTia.DevicePlugIn.Forms
         {
             if (str.Length % 2 != 0)
                 return null;
-            byte[] NumberChars = new byte[str.Length / 2];
-            for (int i = 0; i < NumberChars.Length; i++)
+            byte[] bytes = new byte[str.Length / 2];
+            for (int i = 0; i < bytes.Length; i++)
             {
                 String MyStr = str.Substring(2 * i, 2);
-                NumberChars[i] = Convert.ToByte(MyStr, 16);
+                bytes[i] = Convert.ToByte(MyStr, 16);
             }
-            return NumberChars;
+            return bytes;
         }
 
         #endregion
