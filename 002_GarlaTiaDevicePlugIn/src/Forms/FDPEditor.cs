@@ -448,8 +448,7 @@ namespace GarlaTia.DevicePlugIn.Forms
             byte[] bytes = new byte[str.Length / 2];
             for (int i = 0; i < bytes.Length; i++)
             {
-                String MyStr = str.Substring(2 * i, 2);
-                bytes[i] = Convert.ToByte(MyStr, 16);
+                bytes[i] = Convert.ToByte(str.Substring(2 * i, 2), 16);
             }
             return bytes;
         }
