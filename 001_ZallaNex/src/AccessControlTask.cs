@@ -1032,53 +1032,53 @@ namespace ZallaNex
                 // Handle Comm Alm
                 if (GateCnf.AlarmEnabled(GateConfig.AlmMask.CommunicationAlarm))
                 {
-                    Boolean commala = false;
+                    Boolean any_comm_alm = false;
                     if (stLonCommAlm[gate].almState)
-                        commala = true;
+                        any_comm_alm = true;
 
                     // The output alarm is the OR of LON silence, TBS and every UART driver.
                     // SetAlarm is called only when the output differs.
                     if (TBSDriver.GetCommAlmState(gate))
-                        commala = true;
+                        any_comm_alm = true;
 
                     for (int index = 0; index < UARTDrivers.NUM_UART_DRIVERS; index++)
                     {
                         if (UARTDrivers.UartDrivers[index] != null)
                         {
                             if (UARTDrivers.UartDrivers[index].GetCommAlmState(gate))
-                                commala = true;
+                                any_comm_alm = true;
                         }
                     }
 
 
-                    if ((commala && LON.nvoCommAlm[gate].State != SNVT_switch.SwState.SW_ON) ||
-                        (!commala && LON.nvoCommAlm[gate].State != SNVT_switch.SwState.SW_OFF))
+                    if ((any_comm_alm && LON.nvoCommAlm[gate].State != SNVT_switch.SwState.SW_ON) ||
+                        (!any_comm_alm && LON.nvoCommAlm[gate].State != SNVT_switch.SwState.SW_OFF))
                     {
-                        SetAlarm(gate, GateConfig.AlmMask.CommunicationAlarm, commala);
+                        SetAlarm(gate, GateConfig.AlmMask.CommunicationAlarm, any_comm_alm);
                     }
                 }
 
                 // Handle Sabotage Uart Alm
                 if (GateCnf.AlarmEnabled(GateConfig.AlmMask.SabotageAlm))
                 {
-                    Boolean sabala = false;
+                    Boolean any_sabotage_alm = false;
                     // The sabotage output is the OR of the LON input and every UART driver.
                     if (LON.nviSabotage[gate].State == SNVT_switch.SwState.SW_ON)
-                        sabala = true;
+                        any_sabotage_alm = true;
 
                     for (int index = 0; index < UARTDrivers.NUM_UART_DRIVERS; index++)
                     {
                         if (UARTDrivers.UartDrivers[index] != null)
                         {
                             if (UARTDrivers.UartDrivers[index].GetSabotageAlmState(gate))
-                                sabala = true;
+                                any_sabotage_alm = true;
                         }
                     }
 
-                    if ((sabala && LON.nvoSabotageAlm[gate].State != SNVT_switch.SwState.SW_ON) ||
-                        (!sabala && LON.nvoSabotageAlm[gate].State != SNVT_switch.SwState.SW_OFF))
+                    if ((any_sabotage_alm && LON.nvoSabotageAlm[gate].State != SNVT_switch.SwState.SW_ON) ||
+                        (!any_sabotage_alm && LON.nvoSabotageAlm[gate].State != SNVT_switch.SwState.SW_OFF))
                     {
-                        SetAlarm(gate, GateConfig.AlmMask.SabotageAlm, sabala);
+                        SetAlarm(gate, GateConfig.AlmMask.SabotageAlm, any_sabotage_alm);
                     }
                 }
             }
