@@ -2327,7 +2327,7 @@ namespace ZallaNex
                     if (count > 0)
                     {
                         // Read badge number
-                        badge_nr = (ulong)(System.Convert.ToUInt64(facility.Substring(start_pos, count)));
+                        badge_nr = System.Convert.ToUInt64(facility.Substring(start_pos, count));
                     }
                 }
             }
@@ -2924,7 +2924,7 @@ namespace ZallaNex
                 {
                     if (logged)
                     {
-                        FilesSQL.EventsSQL.Add(new Event(Event.MakeSender(gate, reader), Event.EvtCode.AccessLevelModified, (byte)AccessLevel[gate, reader]));
+                        FilesSQL.EventsSQL.Add(new Event(Event.MakeSender(gate, reader), Event.EvtCode.AccessLevelModified, AccessLevel[gate, reader]));
                     }
                 }
             }

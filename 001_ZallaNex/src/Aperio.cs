@@ -793,10 +793,10 @@ namespace ZallaNex
                         if (frame.data[5] == 0x20)  // Credential data = 32 bits
                         {
                             byte[] credData = new byte[4];
-                            credData[0] = (byte)frame.data[9];
-                            credData[1] = (byte)frame.data[8];
-                            credData[2] = (byte)frame.data[7];
-                            credData[3] = (byte)frame.data[6];
+                            credData[0] = frame.data[9];
+                            credData[1] = frame.data[8];
+                            credData[2] = frame.data[7];
+                            credData[3] = frame.data[6];
 
                             if (DecodeAndSendCSN32Bits(credData, gate, reader, ref csn) == true)
                             { 

@@ -684,7 +684,7 @@ namespace ZallaNex
                     else
                         strCommand = "{\"jsonrpc\":\"2.0\",\"id\":0,\"method\":\"Unblock\",\"params\":{}}";
 
-                    webReq = (HttpWebRequest)System.Net.WebRequest.Create(string.Format("https://{0}:8200/TBS.DeviceControl.RemoteBlocking", ((IPAddress)client.ipAddress).ToString()));
+                    webReq = (HttpWebRequest)System.Net.WebRequest.Create(string.Format("https://{0}:8200/TBS.DeviceControl.RemoteBlocking", client.ipAddress.ToString()));
                     webReq.Method = "POST";
                     webReq.ContentType = "application/json";
                     // The length is the character count. It equals the byte count because the
@@ -703,7 +703,7 @@ namespace ZallaNex
                     response = (HttpWebResponse)webReq.GetResponse();
 
                     OEConsole.DebugLine(string.Format("{0} -> [{1}]  RemoteBlock Response : Status Code = {2}",
-                        DateTime.Now.ToLongTimeString(), ((IPAddress)client.ipAddress).ToString(), response.StatusCode));
+                        DateTime.Now.ToLongTimeString(), client.ipAddress.ToString(), response.StatusCode));
 
                     response.Close();
 
@@ -727,7 +727,7 @@ namespace ZallaNex
             }
 
             OEConsole.DebugLine(string.Format("{0} -> [{1}] RemoteBlock error : {2}",
-                DateTime.Now.ToLongTimeString(), ((IPAddress)client.ipAddress).ToString(), strError));
+                DateTime.Now.ToLongTimeString(), client.ipAddress.ToString(), strError));
             return false;
         }
 
@@ -751,7 +751,7 @@ namespace ZallaNex
                 {
                     strCommand = "{\"jsonrpc\":\"2.0\",\"id\":0,\"method\":\"GetRuntimeStatus\",\"params\":{}}";
 
-                    webReq = (HttpWebRequest)System.Net.WebRequest.Create(string.Format("https://{0}:8200/TBS.DeviceControl.RemoteStatus", ((IPAddress)client.ipAddress).ToString()));
+                    webReq = (HttpWebRequest)System.Net.WebRequest.Create(string.Format("https://{0}:8200/TBS.DeviceControl.RemoteStatus", client.ipAddress.ToString()));
                     webReq.Method = "POST";
                     webReq.ContentType = "application/json";
                     webReq.ContentLength = strCommand.Length;
@@ -768,7 +768,7 @@ namespace ZallaNex
                     response = (HttpWebResponse)webReq.GetResponse();
 
                     OEConsole.DebugLine(string.Format("{0} -> [{1}]  RemoteStatus Response : Status Code = {2}",
-                        DateTime.Now.ToLongTimeString(), ((IPAddress)client.ipAddress).ToString(), response.StatusCode));
+                        DateTime.Now.ToLongTimeString(), client.ipAddress.ToString(), response.StatusCode));
 
                     response.Close();
 
@@ -792,7 +792,7 @@ namespace ZallaNex
             }
 
             OEConsole.DebugLine(string.Format("{0} -> [{1}] RemoteStatus error : {2}",
-                DateTime.Now.ToLongTimeString(), ((IPAddress)client.ipAddress).ToString(), strError));
+                DateTime.Now.ToLongTimeString(), client.ipAddress.ToString(), strError));
             return false;
         }
 
@@ -814,7 +814,7 @@ namespace ZallaNex
                 OEConsole.NewLine();
                 OEConsole.WriteLine(string.Format("Client Id         : {0}", c.clientId));
                 OEConsole.WriteLine(string.Format("Client Name       : {0}", c.name));
-                OEConsole.WriteLine(string.Format("IP Address        : {0}", ((IPAddress)c.ipAddress).ToString()));
+                OEConsole.WriteLine(string.Format("IP Address        : {0}", c.ipAddress.ToString()));
                 OEConsole.WriteLine(string.Format("Parent Gate       : {0}", (c.parentGate == -1) ? "Not defined" : c.parentGate.ToString()));
                 OEConsole.WriteLine(string.Format("Remote Control    : Username = {0}", c.userName));
                 OEConsole.WriteLine(string.Format("Remote Control    : Password = {0}", c.pwd));
