@@ -773,7 +773,7 @@ namespace ZallaNex
             reader = mConfig.Devices[idx].Reader;
 
             // Credentials are passed on only for gates 0 to 7 and readers 0 to 1.
-            if (gate >= 8 || reader >= 2)
+            if (gate >= GateConfig.MAX_GATES || reader >= 2)
                 return;
 
             // Bytes 18 and 19 hold the card type and bytes 20 and 21 hold the data format, both

@@ -733,7 +733,7 @@ namespace ZallaNex
                     }
 
                     // check params
-                    if (data[1] >= 8)
+                    if (data[1] >= GateConfig.MAX_GATES)
                     {
                         SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
                         return;
@@ -1471,7 +1471,7 @@ namespace ZallaNex
                     }
 
                     // check params
-                    if (data[1] >= 8)
+                    if (data[1] >= GateConfig.MAX_GATES)
                     {
                         SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
                         return;
@@ -1521,7 +1521,7 @@ namespace ZallaNex
                     }
 
                     // check params
-                    if (data[1] >= 8)
+                    if (data[1] >= GateConfig.MAX_GATES)
                     {
                         SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
                         return;
@@ -1545,7 +1545,7 @@ namespace ZallaNex
                     }
 
                     // check params
-                    if (data[1] >= 8)
+                    if (data[1] >= GateConfig.MAX_GATES)
                     {
                         SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
                         return;
@@ -1569,7 +1569,7 @@ namespace ZallaNex
                     }
 
                     // check params
-                    if (data[1] >= 8)
+                    if (data[1] >= GateConfig.MAX_GATES)
                     {
                         SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
                         return;

@@ -50,7 +50,7 @@ namespace ZallaNex
             /// </summary>
             public bool Validate()
             {
-                if ((gate < 0) || (gate >= 8) ||
+                if ((gate < 0) || (gate >= GateConfig.MAX_GATES) ||
                     (reader < 0) || (reader >= 2))
                     return false;
                 return true;

@@ -687,7 +687,7 @@ namespace ZallaNex
                 outStr.Append("</tr>");
                 outStr.Append("<tr><td></td><td></td></tr>");
 
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < GateConfig.MAX_GATES; i++)
                 {
                     GateConfig c = FilesSQL.GateConfigSQL.Get(i);
                     if (c != null)
