@@ -283,7 +283,7 @@ namespace ZallaNex
                 // slots with no matching row keep whatever value the passed-in record already
                 // held.
                 int cnt = Convert.ToUInt16(reader["IntervalID"]);
-                if (cnt < 16)
+                if (cnt < ACException.NUM_EX_INTERVAL)
                 {
                     ex.From[cnt] = new DateTime(Convert.ToInt64(reader["ValidFrom"]));
                     ex.To[cnt] = new DateTime(Convert.ToInt64(reader["ValidTo"]));
@@ -306,7 +306,7 @@ namespace ZallaNex
             cmd.CommandText = String.Format("INSERT INTO {0} (ID) VALUES ({1})", TableName, ex.ID);
             cmd.ExecuteNonQuery();
 
-            for (int cnt = 0; cnt < 16; cnt++)
+            for (int cnt = 0; cnt < ACException.NUM_EX_INTERVAL; cnt++)
             {
                 // Dates are stored as DateTime.Ticks, which FormatException turns back into
                 // DateTime.
@@ -546,7 +546,7 @@ namespace ZallaNex
             ACException ex = Get(id);
             if (ex != null)
             {
-                for (int cnt = 0; cnt < 16; cnt++)
+                for (int cnt = 0; cnt < ACException.NUM_EX_INTERVAL; cnt++)
                 {
                     // A slot whose From equals To counts as unused and is skipped. Bounds are
                     // inclusive, and the first matching slot in index order decides the result

@@ -1149,7 +1149,7 @@ namespace ZallaNex
 
                         ex.ID = BitConverter.ToUInt16(data, 1);
 
-                        for (int i = 0; i < 16; i++)
+                        for (int i = 0; i < ACException.NUM_EX_INTERVAL; i++)
                         {
                             if (data[3 + 10 * i] != 0)
                                 ex.From[i] = new DateTime(data[3 + 10 * i] + 1900, data[4 + 10 * i], data[5 + 10 * i], data[6 + 10 * i], data[7 + 10 * i], 0);

@@ -630,7 +630,7 @@ namespace ZallaNex
                     {
 
                         // For each table entry
-                        for (int ii = 0; ii < 16; ii++)
+                        for (int ii = 0; ii < TimeTable.NUM_TT_INTERVAL; ii++)
                         {
                             if (tTable.From[ii] != tTable.To[ii])
                             {
@@ -652,7 +652,7 @@ namespace ZallaNex
                     else
                     {
                         // For each table entry
-                        for (int ii = 0; ii < 16; ii++)
+                        for (int ii = 0; ii < TimeTable.NUM_TT_INTERVAL; ii++)
                         {
                             if (tTable.From[ii] != tTable.To[ii])
                             {

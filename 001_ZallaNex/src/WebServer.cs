@@ -774,7 +774,7 @@ namespace ZallaNex
                 List<TimeTable> logs = FilesSQL.TimeTablesSQL.GetTimeTables(from, pgSize);
                 foreach (TimeTable l in logs)
                 {
-                    for (int i = 0; i < 16; i++)
+                    for (int i = 0; i < TimeTable.NUM_TT_INTERVAL; i++)
                     {
                         outStr.Append(string.Format("<tr class=\"w3-hover-blue\"><td>{0}</td><td>{1}</td><td>{2}</td><td>{3}</td></tr>", string.Format("{0} - [{1}]", l.ID, i), l.From[i].ToString(), l.To[i].ToString(), l.DayMaskAsString(i)));
                     }
@@ -804,7 +804,7 @@ namespace ZallaNex
                 List<ACException> logs = FilesSQL.ExceptionsSQL.GetExceptions(from, pgSize);
                 foreach (ACException l in logs)
                 {
-                    for (int i = 0; i < 16; i++)
+                    for (int i = 0; i < ACException.NUM_EX_INTERVAL; i++)
                     {
                         outStr.Append(string.Format("<tr class=\"w3-hover-blue\"><td>{0}</td><td>{1:dd.MM.yyyy  HH:mm:ss}</td><td>{2:dd.MM.yyyy  HH:mm:ss}</td><td><input type=\"checkbox\" {3} disabled></td></tr>", string.Format("{0} - [{1}]", l.ID, i), l.From[i], l.To[i], l.Enabled[i] ? "checked=\"checked\"" : ""));
                     }
