@@ -516,7 +516,7 @@ namespace ZallaNex
                     stLonCommAlm[gate].almReader = new Boolean[2];
                     for (int reader = 0; reader < 2; reader++)
                     {
-                        LastMagcard[gate, reader].DigitArray = new Byte[40];
+                        LastMagcard[gate, reader].DigitArray = new Byte[SNVT_magcard.MAGCARD_DIGIT];
                     }
                 }
 
@@ -2245,7 +2245,7 @@ namespace ZallaNex
                     Boolean start = false;
 
                     // Extract facility and badge string from card
-                    for (int x = 0; x < 40; x++)
+                    for (int x = 0; x < SNVT_magcard.MAGCARD_DIGIT; x++)
                     {
                         // The card data is a run of digit codes. 0x0B marks the start and 0x0F
                         // marks the end. Every code after the start gets 0x30 added, which turns
