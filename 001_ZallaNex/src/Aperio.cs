@@ -738,7 +738,7 @@ namespace ZallaNex
                     if (mConfig.Devices[idx].TamperEnabled == true && frame.data[5] != mConfig.Devices[idx].tamper)
                     {
                         if (frame.data[5] == 0x02) 
-                            mConfig.Devices[idx].tm_tamper = 20;
+                            mConfig.Devices[idx].tm_tamper = TEMPER_TIMEOUT;
                         else
                         { 
                             mConfig.Devices[idx].sabotage_alm = false;
@@ -884,7 +884,7 @@ namespace ZallaNex
                     // frames without replying still times out 30 s after the first unanswered
                     // frame.
                     if (mConfig.Devices[frame.lock_idx].tm_comm == 0)
-                        mConfig.Devices[frame.lock_idx].tm_comm = 300;    // 30 seconds
+                        mConfig.Devices[frame.lock_idx].tm_comm = COMM_TIMEOUT;    // 30 seconds
  
                     return true;
                 }
@@ -928,7 +928,7 @@ namespace ZallaNex
                 HW.RS485_SetDir(mConfig.UartPort, HW.RS485Dir.Read);
 
                 if (mConfig.Devices[idx].tm_comm == 0)
-                    mConfig.Devices[idx].tm_comm = 300; //  30 seconds
+                    mConfig.Devices[idx].tm_comm = COMM_TIMEOUT; //  30 seconds
             }
             catch { }
         }
@@ -1006,13 +1006,13 @@ namespace ZallaNex
 
             for (int i = 0; i < frame.length; i++)
             {
-                if (tempFrame[i] != 0x1B)
+                if (tempFrame[i] != ESC)
                 {
                     if (i == 0)
                         frame.data[data_size++] = tempFrame[i];
                     else
                     {
-                        if (tempFrame[i - 1] == 0x1B)
+                        if (tempFrame[i - 1] == ESC)
                         {
                             frame.data[data_size++] = (byte)(tempFrame[i] - 0x80);
                         }
