@@ -115,7 +115,7 @@ namespace ZallaNex
 
                             // Address 0 is skipped, and at most 16 locks are kept; extra entries
                             // are silently dropped, counting only locks that were actually added.
-                            if (aperio_addr == 0 || config.Devices.Count >= 16)
+                            if (aperio_addr == 0 || config.Devices.Count >= Aperio.AperioConfig.MAX_APERIO_LOCK)
                             {
                                 // invalid address or number of devices exceeded
                                 continue;
@@ -234,7 +234,7 @@ namespace ZallaNex
 
                             // A byte is never below 0, so the check keeps addresses 0..126 and
                             // skips 127 and above. At most 16 devices are kept.
-                            if (osdp_addr < 0 || osdp_addr >= 127 || config.Devices.Count >= 16)
+                            if (osdp_addr < 0 || osdp_addr >= 127 || config.Devices.Count >= Osdp.OsdpConfig.MAX_OSDP_DEVICES)
                             {
                                 // invalid address or number of devices exceeded
                                 continue;
