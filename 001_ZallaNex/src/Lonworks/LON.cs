@@ -52,16 +52,16 @@ namespace ZallaNex.Lonworks
         /// with the index the driver reports.
         /// </summary>
         private static List<LonmarkCP> LonmarkCP_List = new List<LonmarkCP>();
-        static byte[] neuronID = new byte[6];
+        static byte[] neuronID = new byte[LonSerialDriver.NEURON_ID_LEN];
         /// <summary>
         /// The array starts zeroed and is replaced by the array passed to OnIdsUpdate. Initialize's
         /// wait loop only looks at element 0.
         /// </summary>
-        static byte[] programID = new byte[8];
+        static byte[] programID = new byte[LonSerialDriver.PROGRAM_ID_LEN];
         static byte subnetId = 0;
         static byte nodeId = 0;
-        static byte[] domainID = new byte[6];
-        static byte[] authKey = new byte[6];
+        static byte[] domainID = new byte[LonSerialDriver.DOMAIN_ID_LEN];
+        static byte[] authKey = new byte[LonSerialDriver.AUTH_KEY_LEN];
         static byte majorVer = 0, minorVer = 0;
         static Timer timerReload = null, timerLonStatus = null;
         static LonStatus lonStatus = LonStatus.Undefined;
