@@ -25,8 +25,8 @@ namespace ZallaNex
         // Timers
         private static UInt32 tmDateTimeMaxSendT;
         private static UInt32 tmDOValueMaxSendT;
-        private static UInt32[] tmDIValueMaxSendT = new UInt32[2];
-        private static UInt32[] tmDIUserValueMaxSendT = new UInt32[2];
+        private static UInt32[] tmDIValueMaxSendT = new UInt32[LON.NUM_DI];
+        private static UInt32[] tmDIUserValueMaxSendT = new UInt32[LON.NUM_DI];
 
         // DO State
         private static bool doState = false;
@@ -39,11 +39,11 @@ namespace ZallaNex
         private static UInt32 tmDOReturnOff;
 
         // DI State
-        private static ZallaNex.Lonworks.SNVT_switch.SwState[] diState = new ZallaNex.Lonworks.SNVT_switch.SwState[2];
-        private static bool[] bDILastToggleSwitch = new bool[2];
-        private static bool[] bDILastToggleUser = new bool[2];
-        private static UInt32[] tmDISwitchOn = new UInt32[2];
-        private static UInt32[] tmDISwitchOff = new UInt32[2];
+        private static ZallaNex.Lonworks.SNVT_switch.SwState[] diState = new ZallaNex.Lonworks.SNVT_switch.SwState[LON.NUM_DI];
+        private static bool[] bDILastToggleSwitch = new bool[LON.NUM_DI];
+        private static bool[] bDILastToggleUser = new bool[LON.NUM_DI];
+        private static UInt32[] tmDISwitchOn = new UInt32[LON.NUM_DI];
+        private static UInt32[] tmDISwitchOff = new UInt32[LON.NUM_DI];
 
         // Methods
         public static int Initialize()
@@ -155,7 +155,7 @@ namespace ZallaNex
                 }
 
                 // DI initialiazion
-                for (int iCount = 0; iCount < 2; iCount++)
+                for (int iCount = 0; iCount < LON.NUM_DI; iCount++)
                 {
                     diState[iCount] = ZallaNex.Lonworks.SNVT_switch.SwState.SW_NUL;
                 }
@@ -283,7 +283,7 @@ namespace ZallaNex
             }
 
             // Handle Digital Inputs
-            for (int diID = 0; diID < 2; diID++)
+            for (int diID = 0; diID < LON.NUM_DI; diID++)
             {
                 UpdateDIState(diID);
 
@@ -326,7 +326,7 @@ namespace ZallaNex
             }
 
             // Check DI MaxSendTime
-            for (int diID = 0; diID < 2; diID++)
+            for (int diID = 0; diID < LON.NUM_DI; diID++)
             {
                 if (Utility.IsTimerExpired(ref tmDIValueMaxSendT[diID]))
                 {
