@@ -1649,7 +1649,7 @@ namespace ZallaNex
                         out_buf[6] = (byte)tempEvent.Time.Second;
                         out_buf[7] = tempEvent.Sender;
                         out_buf[8] = (byte)tempEvent.Code;
-                        for (int i = 0; i < 9; i++)
+                        for (int i = 0; i < Event.MAX_EVENT_DATA; i++)
                         {
                             out_buf[9 + i] = tempEvent.Data[i];
                         }
