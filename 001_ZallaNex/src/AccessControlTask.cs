@@ -516,7 +516,7 @@ namespace ZallaNex
                     stLonCommAlm[gate].almReader = new Boolean[2];
                     for (int reader = 0; reader < 2; reader++)
                     {
-                        LastMagcard[gate, reader].DigitArray = new Byte[40];
+                        LastMagcard[gate, reader].DigitArray = new Byte[SNVT_magcard.MAGCARD_DIGIT];
                     }
                 }
 
@@ -1032,53 +1032,53 @@ namespace ZallaNex
                 // Handle Comm Alm
                 if (GateCnf.AlarmEnabled(GateConfig.AlmMask.CommunicationAlarm))
                 {
-                    Boolean commala = false;
+                    Boolean any_comm_alm = false;
                     if (stLonCommAlm[gate].almState)
-                        commala = true;
+                        any_comm_alm = true;
 
                     // The output alarm is the OR of LON silence, TBS and every UART driver.
                     // SetAlarm is called only when the output differs.
                     if (TBSDriver.GetCommAlmState(gate))
-                        commala = true;
+                        any_comm_alm = true;
 
                     for (int index = 0; index < UARTDrivers.NUM_UART_DRIVERS; index++)
                     {
                         if (UARTDrivers.UartDrivers[index] != null)
                         {
                             if (UARTDrivers.UartDrivers[index].GetCommAlmState(gate))
-                                commala = true;
+                                any_comm_alm = true;
                         }
                     }
 
 
-                    if ((commala && LON.nvoCommAlm[gate].State != SNVT_switch.SwState.SW_ON) ||
-                        (!commala && LON.nvoCommAlm[gate].State != SNVT_switch.SwState.SW_OFF))
+                    if ((any_comm_alm && LON.nvoCommAlm[gate].State != SNVT_switch.SwState.SW_ON) ||
+                        (!any_comm_alm && LON.nvoCommAlm[gate].State != SNVT_switch.SwState.SW_OFF))
                     {
-                        SetAlarm(gate, GateConfig.AlmMask.CommunicationAlarm, commala);
+                        SetAlarm(gate, GateConfig.AlmMask.CommunicationAlarm, any_comm_alm);
                     }
                 }
 
                 // Handle Sabotage Uart Alm
                 if (GateCnf.AlarmEnabled(GateConfig.AlmMask.SabotageAlm))
                 {
-                    Boolean sabala = false;
+                    Boolean any_sabotage_alm = false;
                     // The sabotage output is the OR of the LON input and every UART driver.
                     if (LON.nviSabotage[gate].State == SNVT_switch.SwState.SW_ON)
-                        sabala = true;
+                        any_sabotage_alm = true;
 
                     for (int index = 0; index < UARTDrivers.NUM_UART_DRIVERS; index++)
                     {
                         if (UARTDrivers.UartDrivers[index] != null)
                         {
                             if (UARTDrivers.UartDrivers[index].GetSabotageAlmState(gate))
-                                sabala = true;
+                                any_sabotage_alm = true;
                         }
                     }
 
-                    if ((sabala && LON.nvoSabotageAlm[gate].State != SNVT_switch.SwState.SW_ON) ||
-                        (!sabala && LON.nvoSabotageAlm[gate].State != SNVT_switch.SwState.SW_OFF))
+                    if ((any_sabotage_alm && LON.nvoSabotageAlm[gate].State != SNVT_switch.SwState.SW_ON) ||
+                        (!any_sabotage_alm && LON.nvoSabotageAlm[gate].State != SNVT_switch.SwState.SW_OFF))
                     {
-                        SetAlarm(gate, GateConfig.AlmMask.SabotageAlm, sabala);
+                        SetAlarm(gate, GateConfig.AlmMask.SabotageAlm, any_sabotage_alm);
                     }
                 }
             }
@@ -2245,7 +2245,7 @@ namespace ZallaNex
                     Boolean start = false;
 
                     // Extract facility and badge string from card
-                    for (int x = 0; x < 40; x++)
+                    for (int x = 0; x < SNVT_magcard.MAGCARD_DIGIT; x++)
                     {
                         // The card data is a run of digit codes. 0x0B marks the start and 0x0F
                         // marks the end. Every code after the start gets 0x30 added, which turns
@@ -2327,7 +2327,7 @@ namespace ZallaNex
                     if (count > 0)
                     {
                         // Read badge number
-                        badge_nr = (ulong)(System.Convert.ToUInt64(facility.Substring(start_pos, count)));
+                        badge_nr = System.Convert.ToUInt64(facility.Substring(start_pos, count));
                     }
                 }
             }
@@ -2924,7 +2924,7 @@ namespace ZallaNex
                 {
                     if (logged)
                     {
-                        FilesSQL.EventsSQL.Add(new Event(Event.MakeSender(gate, reader), Event.EvtCode.AccessLevelModified, (byte)AccessLevel[gate, reader]));
+                        FilesSQL.EventsSQL.Add(new Event(Event.MakeSender(gate, reader), Event.EvtCode.AccessLevelModified, AccessLevel[gate, reader]));
                     }
                 }
             }

@@ -738,7 +738,7 @@ namespace ZallaNex
                     if (mConfig.Devices[idx].TamperEnabled == true && frame.data[5] != mConfig.Devices[idx].tamper)
                     {
                         if (frame.data[5] == 0x02) 
-                            mConfig.Devices[idx].tm_tamper = 20;
+                            mConfig.Devices[idx].tm_tamper = TEMPER_TIMEOUT;
                         else
                         { 
                             mConfig.Devices[idx].sabotage_alm = false;
@@ -773,7 +773,7 @@ namespace ZallaNex
             reader = mConfig.Devices[idx].Reader;
 
             // Credentials are passed on only for gates 0 to 7 and readers 0 to 1.
-            if (gate >= 8 || reader >= 2)
+            if (gate >= GateConfig.MAX_GATES || reader >= 2)
                 return;
 
             // Bytes 18 and 19 hold the card type and bytes 20 and 21 hold the data format, both
@@ -793,10 +793,10 @@ namespace ZallaNex
                         if (frame.data[5] == 0x20)  // Credential data = 32 bits
                         {
                             byte[] credData = new byte[4];
-                            credData[0] = (byte)frame.data[9];
-                            credData[1] = (byte)frame.data[8];
-                            credData[2] = (byte)frame.data[7];
-                            credData[3] = (byte)frame.data[6];
+                            credData[0] = frame.data[9];
+                            credData[1] = frame.data[8];
+                            credData[2] = frame.data[7];
+                            credData[3] = frame.data[6];
 
                             if (DecodeAndSendCSN32Bits(credData, gate, reader, ref csn) == true)
                             { 
@@ -884,7 +884,7 @@ namespace ZallaNex
                     // frames without replying still times out 30 s after the first unanswered
                     // frame.
                     if (mConfig.Devices[frame.lock_idx].tm_comm == 0)
-                        mConfig.Devices[frame.lock_idx].tm_comm = 300;    // 30 seconds
+                        mConfig.Devices[frame.lock_idx].tm_comm = COMM_TIMEOUT;    // 30 seconds
  
                     return true;
                 }
@@ -928,7 +928,7 @@ namespace ZallaNex
                 HW.RS485_SetDir(mConfig.UartPort, HW.RS485Dir.Read);
 
                 if (mConfig.Devices[idx].tm_comm == 0)
-                    mConfig.Devices[idx].tm_comm = 300; //  30 seconds
+                    mConfig.Devices[idx].tm_comm = COMM_TIMEOUT; //  30 seconds
             }
             catch { }
         }
@@ -1006,13 +1006,13 @@ namespace ZallaNex
 
             for (int i = 0; i < frame.length; i++)
             {
-                if (tempFrame[i] != 0x1B)
+                if (tempFrame[i] != ESC)
                 {
                     if (i == 0)
                         frame.data[data_size++] = tempFrame[i];
                     else
                     {
-                        if (tempFrame[i - 1] == 0x1B)
+                        if (tempFrame[i - 1] == ESC)
                         {
                             frame.data[data_size++] = (byte)(tempFrame[i] - 0x80);
                         }

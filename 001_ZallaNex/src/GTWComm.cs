@@ -733,7 +733,7 @@ namespace ZallaNex
                     }
 
                     // check params
-                    if (data[1] >= 8)
+                    if (data[1] >= GateConfig.MAX_GATES)
                     {
                         SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
                         return;
@@ -1149,7 +1149,7 @@ namespace ZallaNex
 
                         ex.ID = BitConverter.ToUInt16(data, 1);
 
-                        for (int i = 0; i < 16; i++)
+                        for (int i = 0; i < ACException.NUM_EX_INTERVAL; i++)
                         {
                             if (data[3 + 10 * i] != 0)
                                 ex.From[i] = new DateTime(data[3 + 10 * i] + 1900, data[4 + 10 * i], data[5 + 10 * i], data[6 + 10 * i], data[7 + 10 * i], 0);
@@ -1471,7 +1471,7 @@ namespace ZallaNex
                     }
 
                     // check params
-                    if (data[1] >= 8)
+                    if (data[1] >= GateConfig.MAX_GATES)
                     {
                         SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
                         return;
@@ -1521,7 +1521,7 @@ namespace ZallaNex
                     }
 
                     // check params
-                    if (data[1] >= 8)
+                    if (data[1] >= GateConfig.MAX_GATES)
                     {
                         SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
                         return;
@@ -1545,7 +1545,7 @@ namespace ZallaNex
                     }
 
                     // check params
-                    if (data[1] >= 8)
+                    if (data[1] >= GateConfig.MAX_GATES)
                     {
                         SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
                         return;
@@ -1569,7 +1569,7 @@ namespace ZallaNex
                     }
 
                     // check params
-                    if (data[1] >= 8)
+                    if (data[1] >= GateConfig.MAX_GATES)
                     {
                         SendResponse(ref s, cmd, CmdResult.E_INVALID_ARG);
                         return;
@@ -1649,7 +1649,7 @@ namespace ZallaNex
                         out_buf[6] = (byte)tempEvent.Time.Second;
                         out_buf[7] = tempEvent.Sender;
                         out_buf[8] = (byte)tempEvent.Code;
-                        for (int i = 0; i < 9; i++)
+                        for (int i = 0; i < Event.MAX_EVENT_DATA; i++)
                         {
                             out_buf[9 + i] = tempEvent.Data[i];
                         }
