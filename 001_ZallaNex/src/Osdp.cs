@@ -902,7 +902,6 @@ namespace ZallaNex
         {
             object obj = null;
             OsdpFrame frame;
-            int wait_write;
 
             bool taken = false;
             try
@@ -932,10 +931,8 @@ namespace ZallaNex
                     comPort.DiscardOutBuffer();
                     System.Threading.Thread.Sleep(2);
                     comPort.Write(frame.data, 0, frame.data.Length);
-                    wait_write = 0;
                     while (comPort.BytesToWrite > 0)
                     {
-                        wait_write++;
                         System.Threading.Thread.Sleep(1);
                     }
                     HW.RS485_SetDir(mConfig.UartPort, HW.RS485Dir.Read);
