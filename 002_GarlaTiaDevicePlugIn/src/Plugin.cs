@@ -470,11 +470,10 @@ namespace GarlaTia.DevicePlugIn
 					}
 
 					fp.UpdateProgress(60);
-					// found is reset for each object, so every object without an entry gets one.
-					found = false;
 					lmos = template.Interface.LonMarkObjects;
 					for (int lmo_i = 1; lmo_i <= lmos.Count; lmo_i++)
 					{
+						// found is reset for each object, so every object without an entry gets one.
 						found = false;
 						apps = lmos[lmo_i].ComponentApps;
 						for (int i = 1; i <= apps.Count; i++)
