@@ -125,6 +125,10 @@ namespace ZallaNex
                                 held = len;     // the body follows the header already held
                                 SendHeader(null, 0, StatusCode.Continue);
                             }
+                            else if ((httpRequest.Body == null ? 0 : httpRequest.Body.Length) < httpRequest.ContentLength)
+                            {
+                                held = len;     // the rest of the body is still on its way
+                            }
                             else
                             {
                                 break;
@@ -325,6 +329,11 @@ namespace ZallaNex
                         logCred.UserName = cred.Substring(0, pos);
                         logCred.Password = cred.Substring(pos + 1);
                         httpRequest.LoginCredentials = logCred;
+                        continue;
+                    }
+                    if (line.StartsWith("Content-Length: "))
+                    {
+                        httpRequest.ContentLength = int.Parse(line.Remove(0, 16));
                         continue;
                     }
                     if (line.StartsWith("Client: "))
@@ -530,7 +539,7 @@ namespace ZallaNex
             }
             if (details != "")
             {
-                result.Append(String.Format("<p>{0}</p>\n", details));
+                result.Append(String.Format("<p>{0}</p>\n", WebServer.HtmlEncode(details)));
             }
             result.Append("<hr>\n");
             result.Append(String.Format("<address>{0}  -  [{1}]</address>\n", httpConfig.ServerName, tcpListener.LocalEndpoint));

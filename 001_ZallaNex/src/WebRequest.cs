@@ -19,6 +19,7 @@ namespace ZallaNex
         private string userAgent;
         private string queryString;
         private bool expectContinue;
+        private int contentLength;
 
         private RequestMethod method;
         private IPAddress remoteAddr;
@@ -110,6 +111,11 @@ namespace ZallaNex
         {
             get { return expectContinue; }
             set { expectContinue = value; }
+        }
+        public int ContentLength
+        {
+            get { return contentLength; }
+            set { contentLength = value; }
         }
     }
 }

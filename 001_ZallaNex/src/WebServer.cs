@@ -927,7 +927,7 @@ namespace ZallaNex
         /// <summary>
         /// Encode plain text for insertion into an HTML page
         /// </summary>
-        private static string HtmlEncode(string text)
+        internal static string HtmlEncode(string text)
         {
             if (text == null) return null;
             StringBuilder sb = new StringBuilder(text.Length);

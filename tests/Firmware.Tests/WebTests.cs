@@ -37,9 +37,10 @@ namespace Firmware.Tests
 
         /// <summary>
         /// Sends one request and returns the whole answer (the server closes each connection).
-        /// With expectContinue the body is sent only once the server has answered 100 Continue.
+        /// With expectContinue the body is sent only once the server has answered 100 Continue;
+        /// with a pause (ms) the second half of the body follows after it.
         /// </summary>
-        string Http(string method, string path, string password = "admin", byte[] body = null, bool expectContinue = false)
+        string Http(string method, string path, string password = "admin", byte[] body = null, bool expectContinue = false, int pause = 0)
         {
             using (TcpClient client = new TcpClient("127.0.0.1", board.HttpPort))
             {
@@ -60,7 +61,10 @@ namespace Firmware.Tests
                     request = new byte[0];
                 }
                 request = request.Concat(body ?? new byte[0]).ToArray();
-                s.Write(request, 0, request.Length);
+                int part = request.Length - (pause > 0 ? body.Length / 2 : 0);
+                s.Write(request, 0, part);
+                Thread.Sleep(pause);
+                s.Write(request, part, request.Length - part);
                 return new StreamReader(s, Encoding.ASCII).ReadToEnd();
             }
         }
@@ -99,6 +103,7 @@ namespace Firmware.Tests
             Assert.Contains("href=\"device_info.html\"", Get("/"));
             Assert.StartsWith("HTTP/1.1 404", Http("GET", "/nothing.html"));
             Assert.StartsWith("HTTP/1.1 404", Http("GET", "/nothing/start.html"));
+            Assert.Contains("nothing&lt;b&gt;", Http("GET", "/nothing<b>/start.html"));
             // A parent segment is refused, also where it would lead to a file that is there
             Assert.StartsWith("HTTP/1.1 400", Http("GET", "/security/../device_info.html"));
             Assert.StartsWith("HTTP/1.1 400", Http("GET", "/../GarlaTia.exe.config"));
@@ -232,8 +237,9 @@ namespace Firmware.Tests
             Assert.Contains("Uploading firmware ... Please wait !", Get("/security/fw_update?cmd=init_upload"));
             Assert.Contains("Uploading firmware", Http("POST", "/security/fw_update", "admin", first));
             Assert.Contains("Uploading firmware", Http("POST", "/security/fw_update", "admin", second, true));
+            Assert.Contains("Uploading firmware", Http("POST", "/security/fw_update", "admin", first, pause: 200));
             Assert.Contains("Firmware successfully uploaded.", Get("/security/fw_update?cmd=end_upload"));
-            Assert.Equal(first.Concat(second), File.ReadAllBytes(Path.Combine(board.Run, "fw_update")));
+            Assert.Equal(first.Concat(second).Concat(first), File.ReadAllBytes(Path.Combine(board.Run, "fw_update")));
 
             // The update drops what is no ZIP archive, and says so
             string status = "";
