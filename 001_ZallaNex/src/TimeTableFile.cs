@@ -682,8 +682,8 @@ namespace ZallaNex
             }
 
 
-            // Incase something went wrong return true to overwrite timetable
-            return true;
+            // A timetable that is missing or cannot be read grants no access
+            return false;
         }
 
 

@@ -154,7 +154,8 @@ namespace Firmware.Tests
                 Gateway.Badge(2005, level: 5, timetable: 61),
                 Gateway.Badge(2006, level: 5, exception: 72, timetable: 61),
                 Gateway.Badge(2007, level: 5, timetable: 62),
-                Gateway.Badge(2008, level: 5));
+                Gateway.Badge(2008, level: 5),
+                Gateway.Badge(2009, level: 5, timetable: 69));
             Events();
             using (LonNode node = Node())
             {
@@ -174,8 +175,9 @@ namespace Firmware.Tests
                 Assert.Equal("Access Authorized", Card(node, 0, 0, "12302008"));
                 Assert.Equal("Denied - ANTI-PASSBACK", Card(node, 0, 0, "12302008"));
                 Assert.Equal("Access Authorized", Card(node, 0, 1, "12302008"));
+                Assert.Equal("Denied - TIMETABLE", Card(node, 0, 0, "12302009"));   // a timetable that is not there
             }
-            ExpectEvents("102 101/1 101/7 101/1 101/6 101/2 101/3 100 100 101/3 100 101/8 100");
+            ExpectEvents("102 101/1 101/7 101/1 101/6 101/2 101/3 100 100 101/3 100 101/8 100 101/3");
         }
 
         [Fact]
