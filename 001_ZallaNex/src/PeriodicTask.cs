@@ -167,7 +167,7 @@ namespace ZallaNex
         private static bool IsFileLocked(string filename)
         {
 	        try {
-		        FileStream fs = File.Open(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+		        FileStream fs = File.Open(filename, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
 		        fs.Close();
 		        return false;
 	        }
@@ -188,11 +188,11 @@ namespace ZallaNex
 
             periodicTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
+            Watchdog.Refresh(WD_NAME);
             for (int i = 0; i < fileList.Count; i++)
             {
                 try
                 {
-                    Watchdog.Refresh(WD_NAME);
                     FUI = fileList[i];
                     FUI.fileInfo.Refresh();
                     if (FUI.lastWriteTime != FUI.fileInfo.LastWriteTime && !IsFileLocked(FUI.fileName) )
@@ -228,6 +228,7 @@ namespace ZallaNex
                                 OEConsole.WriteLine(string.Format("Task [{0}] executed.",task.name));
                                 SysLog.Write(SysLog.LogType.Info, MODULE_NAME, String.Format("Task [{0}] executed.",task.name));
                                 task.done = true;
+                                taskList[i] = task;
 
                                 if (task.callback != null)
                                 {

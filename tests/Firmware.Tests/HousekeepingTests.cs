@@ -129,6 +129,12 @@ namespace Firmware.Tests
             for (int i = 0; i < 100 && polls.Length == 0; i++)
                 Thread.Sleep(50);
             Assert.True(polls.Length > 0);
+
+            // A deleted file is not made again, nor read as an upload
+            string file = Path.Combine(board.Run, "config", "com2_driver.xml");
+            File.Delete(file);
+            Thread.Sleep(3000);
+            Assert.False(File.Exists(file));
         }
 
         [Fact]
